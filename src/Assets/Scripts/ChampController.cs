@@ -1,0 +1,15 @@
+using UnityEngine;
+
+
+
+public class ChampController : MonoBehaviour {
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}
