@@ -942,23 +942,3 @@ public class LevelSelectController : MonoBehaviour
         }
     }
 }
-
-
-[System.Serializable]
-class SingleTrackData
-{
-
-    public string trackref;
-    public string trackname_short;
-    public string trackname_long;
-    public string year;
-    public string artist;
-    public string genre;
-    public string desc;
-    public int difficulty;
-    public int length;
-    public int tempo;
-
-    //for sorting
-    public int trackindex;
-}

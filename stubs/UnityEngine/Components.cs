@@ -1,0 +1,181 @@
+// Stand-in for Unity's rendering, audio, physics and effect components and assets (UnityEngine,
+// UnityEngine.Audio): only the members src/ calls. Nothing is drawn or heard; state is kept so that
+// the scripts read back what they set.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    // ---- assets (blank: missing art is blank)
+    public class AudioClip : Object { }
+    public class Sprite : Object { }
+    public class Texture2D : Object { }
+    public class Material : Object
+    {
+        public Color color = Color.white;
+    }
+
+    // ---- renderers
+    public class Renderer : Component
+    {
+        Material[] mats;
+        public bool enabled = true;
+        public Material material
+        {
+            get => materials[0];
+            set => materials = new[] { value };
+        }
+        public Material[] materials
+        {
+            get => mats ??= new[] { new Material { name = name } };
+            set => mats = value;
+        }
+        internal override Component cloneComponent()
+        {
+            var r = (Renderer)base.cloneComponent();
+            r.mats = mats?.Select(m => (Material)m.cloneAsset()).ToArray();
+            return r;
+        }
+    }
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite;
+        public Color color = Color.white;
+    }
+    public class MeshRenderer : Renderer { }
+    public class SkinnedMeshRenderer : Renderer { }
+    public class LineRenderer : Renderer
+    {
+        Vector3[] points = new Vector3[2];
+        public int positionCount { get => points.Length; set => Array.Resize(ref points, value); }
+        public void SetPosition(int index, Vector3 p)
+        {
+            if (index >= points.Length) throw new UnityException("LineRenderer.SetPosition index out of bounds");
+            points[index] = p;
+        }
+        public Vector3 GetPosition(int index) => points[index];
+        public Color startColor = Color.white, endColor = Color.white;
+        internal override Component cloneComponent()
+        {
+            var r = (LineRenderer)base.cloneComponent();
+            r.points = (Vector3[])points.Clone();
+            return r;
+        }
+    }
+
+    public class TextMesh : Component
+    {
+        public string text = "";
+        public Color color = Color.white;
+    }
+
+    public class Animator : Behaviour
+    {
+        readonly Dictionary<int, string> layers = new Dictionary<int, string>();
+        public void Play(string stateName, int layer = 0) => layers[layer] = stateName;
+        public string state(int layer) => layers.TryGetValue(layer, out var s) ? s : "";
+    }
+
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity, angularVelocity;
+        public bool sleeping { get; private set; }
+        public void AddForce(Vector3 force) { velocity += force; sleeping = false; }
+        public void Sleep() { sleeping = true; velocity = angularVelocity = Vector3.zero; }
+        public void WakeUp() => sleeping = false;
+    }
+
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+        float rate = 10f;
+        Burst[] bursts = new Burst[0];
+        Color startColor = Color.white;
+
+        public void Play() => isPlaying = true;
+        public void Stop() => isPlaying = false;
+        public void Clear() { }
+        public EmissionModule emission => new EmissionModule(this);
+        public MainModule main => new MainModule(this);
+
+        public struct MinMaxCurve
+        {
+            public float constant;
+            public MinMaxCurve(float constant) { this.constant = constant; }
+            public static implicit operator MinMaxCurve(float f) => new MinMaxCurve(f);
+        }
+        public struct Burst
+        {
+            public float time; public short count;
+            public Burst(float time, short count) { this.time = time; this.count = count; }
+        }
+        public struct MinMaxGradient
+        {
+            public Color color;
+            public MinMaxGradient(Color color) { this.color = color; }
+            public static implicit operator MinMaxGradient(Color c) => new MinMaxGradient(c);
+        }
+        public struct EmissionModule
+        {
+            readonly ParticleSystem ps;
+            internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
+            public MinMaxCurve rateOverTime { get => ps.rate; set => ps.rate = value.constant; }
+            public void SetBursts(Burst[] b) => ps.bursts = b;
+        }
+        public struct MainModule
+        {
+            readonly ParticleSystem ps;
+            internal MainModule(ParticleSystem ps) { this.ps = ps; }
+            public MinMaxGradient startColor { get => ps.startColor; set => ps.startColor = value.color; }
+        }
+    }
+
+    // ---- audio: a blank clip is silence that does not end by itself (rule 5)
+    public struct AudioConfiguration
+    {
+        public int dspBufferSize;
+    }
+
+    public static class AudioSettings
+    {
+        static AudioConfiguration config = new AudioConfiguration { dspBufferSize = 512 };
+        public static AudioConfiguration GetConfiguration() => config;
+        public static bool Reset(AudioConfiguration c) { config = c; return true; }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        static readonly List<AudioSource> playing = new List<AudioSource>();
+        public AudioClip clip;
+        public float volume = 1f, pitch = 1f, time;
+        public bool loop;
+        float delay = -1f;
+        public bool isPlaying => playing.Contains(this) && delay < 0f;
+
+        public void Play() { time = 0f; delay = -1f; if (!playing.Contains(this)) playing.Add(this); }
+        public void PlayDelayed(float d) { Play(); delay = d; }
+        public void Stop() { playing.Remove(this); time = 0f; }
+        public void Pause() => playing.Remove(this);
+
+        internal static void advance()
+        {
+            foreach (var s in playing.ToList())
+            {
+                if (s.destroyed) { playing.Remove(s); continue; }
+                if (s.delay >= 0f) { s.delay -= Time.deltaTime; if (s.delay <= 0f) s.delay = -1f; continue; }
+                s.time += Time.deltaTime * s.pitch;
+            }
+        }
+    }
+}
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixer : Object
+    {
+        readonly Dictionary<string, float> values = new Dictionary<string, float>();
+        public bool SetFloat(string name, float value) { values[name] = value; return true; }
+        public bool GetFloat(string name, out float value) => values.TryGetValue(name, out value);
+    }
+}

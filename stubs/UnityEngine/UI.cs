@@ -1,0 +1,190 @@
+// Stand-in for Unity's UI (UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems, Canvas and
+// CanvasGroup): only the members src/ calls. Controls keep their values and fire onValueChanged when a
+// value changes, as Unity's do.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public class UnityEvent
+    {
+        readonly List<UnityAction> listeners = new List<UnityAction>();
+        public void AddListener(UnityAction a) => listeners.Add(a);
+        public void RemoveAllListeners() => listeners.Clear();
+        public void Invoke() { foreach (var a in listeners.ToList()) a(); }
+    }
+
+    public class UnityEvent<T0>
+    {
+        readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+        public void AddListener(UnityAction<T0> a) => listeners.Add(a);
+        public void RemoveAllListeners() => listeners.Clear();
+        public void Invoke(T0 v) { foreach (var a in listeners.ToList()) a(v); }
+    }
+}
+
+namespace UnityEngine
+{
+    public sealed class CanvasGroup : Behaviour
+    {
+        public float alpha = 1f;
+        public bool interactable = true, blocksRaycasts = true;
+    }
+
+    public sealed class Canvas : Behaviour
+    {
+        public static void ForceUpdateCanvases() { }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class Graphic : Behaviour
+    {
+        public Color color = Color.white;
+        public RectTransform rectTransform => (RectTransform)transform;
+    }
+
+    public class UILineInfo { }
+
+    /// <summary>Text layout, plainly: lines of at most 40 characters, broken at spaces and newlines.</summary>
+    public class TextGenerator
+    {
+        readonly Text owner;
+        internal TextGenerator(Text owner) { this.owner = owner; }
+        public IList<UILineInfo> lines
+        {
+            get
+            {
+                int n = 0;
+                foreach (var para in (owner.text ?? "").Split('\n'))
+                {
+                    int len = 0; n++;
+                    foreach (var w in para.Split(' '))
+                    {
+                        if (len > 0 && len + 1 + w.Length > 40) { n++; len = 0; }
+                        len += (len > 0 ? 1 : 0) + w.Length;
+                    }
+                }
+                return Enumerable.Range(0, n).Select(_ => new UILineInfo()).ToList();
+            }
+        }
+    }
+
+    public class Text : Graphic
+    {
+        public string text = "";
+        public int fontSize = 14;
+        public TextGenerator cachedTextGenerator => new TextGenerator(this);
+    }
+
+    public class Image : Graphic
+    {
+        public Sprite sprite;
+        public float fillAmount = 1f;
+    }
+
+    public class Selectable : Behaviour
+    {
+        public bool interactable = true;
+    }
+
+    public class Button : Selectable
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick { get; private set; } = new ButtonClickedEvent();
+        internal override Component cloneComponent()
+        {
+            var b = (Button)base.cloneComponent();
+            b.onClick = new ButtonClickedEvent();
+            return b;
+        }
+    }
+
+    public class Toggle : Selectable
+    {
+        public class ToggleEvent : UnityEvent<bool> { }
+        public ToggleEvent onValueChanged { get; private set; } = new ToggleEvent();
+        bool on = true;
+        public bool isOn
+        {
+            get => on;
+            set { if (on == value) return; on = value; onValueChanged.Invoke(value); }
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        public class SliderEvent : UnityEvent<float> { }
+        public SliderEvent onValueChanged { get; private set; } = new SliderEvent();
+        public float minValue = 0f, maxValue = 1f;
+        public bool wholeNumbers;
+        float v;
+        public float value
+        {
+            get => v;
+            set
+            {
+                var n = Mathf.Clamp(value, minValue, maxValue);
+                if (wholeNumbers) n = Mathf.Round(n);
+                if (n == v) return;
+                v = n;
+                onValueChanged.Invoke(n);
+            }
+        }
+    }
+
+    public class Dropdown : Selectable
+    {
+        public class OptionData
+        {
+            public string text;
+            public OptionData(string text) { this.text = text; }
+        }
+        public class DropdownEvent : UnityEvent<int> { }
+        public DropdownEvent onValueChanged { get; private set; } = new DropdownEvent();
+        public List<OptionData> options = new List<OptionData>();
+        int v;
+        public int value
+        {
+            get => v;
+            set
+            {
+                var n = options.Count == 0 ? 0 : Mathf.Clamp(value, 0, options.Count - 1);
+                if (n == v) return;
+                v = n;
+                onValueChanged.Invoke(n);
+            }
+        }
+        public void ClearOptions() { options.Clear(); v = 0; }
+        public void AddOptions(List<string> o) => options.AddRange(o.Select(s => new OptionData(s)));
+    }
+
+    public class InputField : Selectable
+    {
+        public class OnChangeEvent : UnityEvent<string> { }
+        public OnChangeEvent onValueChanged { get; private set; } = new OnChangeEvent();
+        public bool isFocused { get; internal set; }
+        string t = "";
+        public string text
+        {
+            get => t;
+            set { var n = value ?? ""; if (n == t) return; t = n; onValueChanged.Invoke(n); }
+        }
+    }
+
+    public class CanvasScaler : Behaviour
+    {
+        public float matchWidthOrHeight;
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class EventSystem : Behaviour { }
+}
