@@ -26,9 +26,10 @@ namespace UnityEngine
             get => materials[0];
             set => materials = new[] { value };
         }
+        // a blank renderer answers with as many blank materials as a blank array holds (rule 1)
         public Material[] materials
         {
-            get => mats ??= new[] { new Material { name = name } };
+            get => mats ??= Enumerable.Range(0, Host.BlankCount).Select(i => new Material { name = name + i }).ToArray();
             set => mats = value;
         }
         internal override Component cloneComponent()
@@ -49,9 +50,10 @@ namespace UnityEngine
     {
         Vector3[] points = new Vector3[2];
         public int positionCount { get => points.Length; set => Array.Resize(ref points, value); }
+        // a blank line has as many points as the scripts set
         public void SetPosition(int index, Vector3 p)
         {
-            if (index >= points.Length) throw new UnityException("LineRenderer.SetPosition index out of bounds");
+            if (index >= points.Length) Array.Resize(ref points, index + 1);
             points[index] = p;
         }
         public Vector3 GetPosition(int index) => points[index];
@@ -151,12 +153,19 @@ namespace UnityEngine
         public float volume = 1f, pitch = 1f, time;
         public bool loop;
         float delay = -1f;
+        bool paused;
         public bool isPlaying => playing.Contains(this) && delay < 0f;
 
-        public void Play() { time = 0f; delay = -1f; if (!playing.Contains(this)) playing.Add(this); }
+        // Play restarts the clip, or resumes it after Pause
+        public void Play()
+        {
+            if (!paused) time = 0f;
+            paused = false; delay = -1f;
+            if (!playing.Contains(this)) playing.Add(this);
+        }
         public void PlayDelayed(float d) { Play(); delay = d; }
-        public void Stop() { playing.Remove(this); time = 0f; }
-        public void Pause() => playing.Remove(this);
+        public void Stop() { playing.Remove(this); time = 0f; paused = false; }
+        public void Pause() { paused = playing.Remove(this); }
 
         internal static void advance()
         {

@@ -58,7 +58,7 @@ namespace UnityEngine
         public Transform transform => (Transform)components[0];
         public GameObject gameObject => this;
         public bool activeSelf => active;
-        public bool activeInHierarchy => !destroyed && !prefab && active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => !destroyed && !prefab && active && (transform.parentT == null || transform.parentT.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)
         {
@@ -100,6 +100,7 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var all = new List<T>();
+            _ = transform.childCount; // a blank object's children are made now; theirs are not
             collect(transform, all, includeInactive);
             return all.ToArray();
         }
@@ -110,7 +111,7 @@ namespace UnityEngine
             var own = t.gameObject.components.Where(c => !c.destroyed && c is T).Cast<T>().ToList();
             if (own.Count == 0 && t.gameObject.blank && !typeof(T).IsAbstract) own.Add(t.gameObject.GetComponent<T>());
             all.AddRange(own);
-            foreach (Transform child in t) collect(child, all, includeInactive);
+            foreach (var child in t.children.ToList()) collect(child, all, includeInactive);
         }
 
         public static GameObject Find(string name) => Host.find(name);
@@ -169,9 +170,15 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
+        // a blank object asked for its parent gets a blank one (every object the scripts reach exists)
         public Transform parent
         {
-            get => parentT;
+            get
+            {
+                if (parentT == null && gameObject.blank && !gameObject.prefab && !destroyed)
+                    SetParent(new GameObject(name + "_parent", true).transform, false);
+                return parentT;
+            }
             set => SetParent(value, true);
         }
 

@@ -108,7 +108,7 @@ namespace UnityEngine
         public static IEnumerable<Component> live(Type t) =>
             scene.objects.Where(g => !g.destroyed).SelectMany(g => g.components).Where(c => !c.destroyed && t.IsInstanceOfType(c));
 
-        public static string path(Transform t) => t.parent == null ? t.gameObject.name : path(t.parent) + "/" + t.gameObject.name;
+        public static string path(Transform t) => t.parentT == null ? t.gameObject.name : path(t.parentT) + "/" + t.gameObject.name;
 
         // ---- components and the blank-scene rules
         public static Component addComponent(GameObject go, Type t, Action<Component> inspector = null)

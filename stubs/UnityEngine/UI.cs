@@ -122,20 +122,11 @@ namespace UnityEngine.UI
     {
         public class SliderEvent : UnityEvent<float> { }
         public SliderEvent onValueChanged { get; private set; } = new SliderEvent();
-        public float minValue = 0f, maxValue = 1f;
-        public bool wholeNumbers;
         float v;
         public float value
         {
             get => v;
-            set
-            {
-                var n = Mathf.Clamp(value, minValue, maxValue);
-                if (wholeNumbers) n = Mathf.Round(n);
-                if (n == v) return;
-                v = n;
-                onValueChanged.Invoke(n);
-            }
+            set { if (value == v) return; v = value; onValueChanged.Invoke(value); }
         }
     }
 

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 
-public class GameControllerBackup : MonoBehaviour
+public class GameController : MonoBehaviour
 {
     public int textureindex = 3; //which trombone texture to start with
     public int puppetnum; //which puppet to load?
@@ -43,6 +43,8 @@ public class GameControllerBackup : MonoBehaviour
     public Text autoplaytxt;
 
     private bool paused;
+    public bool quitting;
+    public bool retrying;
     public GameObject pausecanvas;
     public GameObject curtains;
     private CurtainController curtainc;
@@ -2041,6 +2043,11 @@ public class GameControllerBackup : MonoBehaviour
         {
             p3dc_t.shaking = shake;
         }
+    }
+
+    public void unloadBundles()
+    {
+        Resources.UnloadUnusedAssets();
     }
 
     public void pauseMenu(int menustate)

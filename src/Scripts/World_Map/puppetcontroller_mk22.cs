@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class FemalePuppetController : MonoBehaviour
+public class puppetcontroller_mk22 : MonoBehaviour
 {
 	void Start()
 	{
