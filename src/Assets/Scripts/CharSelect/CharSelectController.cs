@@ -167,6 +167,7 @@ public class CharSelectController : MonoBehaviour
             showHover(0, true);
             selectColor(GlobalVariables.chosen_character, true);
             selectColor(4, true);
+            selectedcolor1 = GlobalVariables.chosen_character;
         }
         else if (GlobalVariables.chosen_character < 8) {
             selectedportrait[1] = true;
@@ -174,6 +175,7 @@ public class CharSelectController : MonoBehaviour
             showHover(1, true);
             selectColor(GlobalVariables.chosen_character, true);
             selectColor(0, true);
+            selectedcolor2 = GlobalVariables.chosen_character - 4;
         }
         else {
             selectedportrait[GlobalVariables.chosen_character - 6] = true;
