@@ -23,6 +23,7 @@ public class TestControlScript : MonoBehaviour
     public void endControlTest()
     {
         testing = false;
+        Debug.Log("control test ended at: " + transform.localPosition.y);
     }
 
     void Update()
@@ -37,7 +38,7 @@ public class TestControlScript : MonoBehaviour
         lastmouse = mpos;
 
         if (mouse_movementmode == 0)
-            mouseval = (Mathf.Clamp01(along) - 0.5f) * sensitivity;
+            mouseval = Mathf.Clamp((Mathf.Clamp01(along) - 0.5f) * sensitivity, -0.5f, 0.5f);
         else
             mouseval = Mathf.Clamp(mouseval + (along - lastalong) * sensitivity, -0.5f, 0.5f);
 

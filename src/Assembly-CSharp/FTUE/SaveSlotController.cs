@@ -48,6 +48,7 @@ public class SaveSlotController : MonoBehaviour
 		LeanTween.moveLocal(this.titletext, new Vector3(-914f, -9f, 0f), 8f).setLoopClamp();
 		LeanTween.alphaCanvas(this.fadepanel, 0f, 0.35f).setDelay(0.15f).setEaseOutQuart();
 		SaverLoader.loadLevelData();
+		SaverLoader.tryToLoadSettings(true);
 		this.allsaves[0] = SaverLoader.tempLoad(0);
 		this.allsaves[1] = SaverLoader.tempLoad(1);
 		this.allsaves[2] = SaverLoader.tempLoad(2);
