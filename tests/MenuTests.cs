@@ -180,14 +180,15 @@ public class MenuTests
             "call HomeController.openControlsPanel", "call HomeController.toggleRel", "set HomeController.set_sld_mousespeed 2.5", "call HomeController.setSensLabel",
             "set HomeController.set_sld_mousesmooth 20", "call HomeController.setSmoothLabel", "call HomeController.toggleCalibrate", "call HomeController.saveCloseControlsPanel", "wait 0.5",
             "call HomeController.openBufferPanel", "set HomeController.set_sld_buffer 15", "call HomeController.setBufferLabelWithSound", "call HomeController.applyBufferValues", "wait 0.5",
+            "set HomeController.set_drp_baboon_qty 2", "set HomeController.set_drp_baboon_pref 3",
             "show", "call HomeController.hideSettings", "wait 1");
         Assert.Contains("Setting audio buffer to 1024", output);
         Assert.Contains("cur_acc_settings: 2 settings active", output);
         Assert.Contains("label_sens: mouse sensitivity: 2.50\nlabel_smooth: smoothing: 2.00", output);
-        Assert.EndsWith("steam: achievement VOLUME\n", output);
+        Assert.EndsWith("steam: achievement VOLUME\nsteam: achievement CHOOSE_BABOON\n", output);
         var s = g.settings();
-        Assert.Equal((0.01f, false, true, 1, 2.5f, 20f, true, 1024),
-            (s.maxvolume, s.jumpscare, s.acc_unlockhatches, s.mouse_movementmode, s.sensitivity, s.mouse_smoothing, s.calibrationscreen, s.aud_buffersize));
+        Assert.Equal((0.01f, false, true, 1, 2.5f, 20f, true, 1024, 2, 3),
+            (s.maxvolume, s.jumpscare, s.acc_unlockhatches, s.mouse_movementmode, s.sensitivity, s.mouse_smoothing, s.calibrationscreen, s.aud_buffersize, s.baboonqty, s.baboonpref));
     }
 
     [Fact]

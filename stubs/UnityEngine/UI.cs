@@ -146,7 +146,8 @@ namespace UnityEngine.UI
             get => v;
             set
             {
-                var n = options.Count == 0 ? 0 : Mathf.Clamp(value, 0, options.Count - 1);
+                // a blank dropdown's options are the scene's: it takes any value until the scripts give it options
+                var n = options.Count == 0 ? value : Mathf.Clamp(value, 0, options.Count - 1);
                 if (n == v) return;
                 v = n;
                 onValueChanged.Invoke(n);
