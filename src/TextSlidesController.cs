@@ -5,14 +5,6 @@ public class TextSlidesController : MonoBehaviour
 {
     private int slideindex = -1;
 
-    void Start()
-    {
-        foreach (Transform slide in transform)
-        {
-            slide.gameObject.SetActive(false);
-        }
-    }
-
     public void advanceStoryFrame()
     {
         if (slideindex >= 0)
