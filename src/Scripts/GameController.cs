@@ -181,6 +181,10 @@ public class GameController : MonoBehaviour
     public GameObject healthfill;
     private float healthposy = -2f;
     private float healthzerotimer;
+    public ChampGUIController champcontroller;
+    public FailPopupController failpopup;
+    private int[] notescores = new int[5];
+    private List<float[]> allnotescores = new List<float[]>();
 
     //THIS IS THE AWAKE/START PART
     void Start()
@@ -194,6 +198,7 @@ public class GameController : MonoBehaviour
         }
 
         puppetnum = GlobalVariables.chosen_character;
+        levelnum = GlobalVariables.chosen_track_index;
         textureindex = GlobalVariables.chosen_trombone;
 
         m_Gyro = Input.gyro;
@@ -219,45 +224,15 @@ public class GameController : MonoBehaviour
             ui_score_shadow.text = "";
             ui_score.text = "";
         }
-        else if (levelnum == (2))
+        else
         {
-            bgRef = bgRef + "mare";
-            songtitle.text = "Old Grey Mare";
-            songtitleshadow.text = "Old Grey Mare";
-        }
-        else if (levelnum == (3))
-        {
-            bgRef = bgRef + "eine";
-            songtitle.text = "Eine Kleine Nachtmuzik";
-            songtitleshadow.text = "Eine Kleine Nachtmuzik";
-        }
-        else if (levelnum == (4))
-        {
-            bgRef = bgRef + "ballgame";
-            beatspermeasure = 3;
-            songtitle.text = "Take Me Out To The Ball Game";
-            songtitleshadow.text = "Take Me Out To The Ball Game";
-        }
-        else if (levelnum == (5))
-        {
-            bgRef = bgRef + "entertainer";
-            beatspermeasure = 4;
-            songtitle.text = "The Entertainer";
-            songtitleshadow.text = "The Entertainer";
-        }
-        else if (levelnum == (6))
-        {
-            bgRef = bgRef + "anthem";
-            beatspermeasure = 3;
-            songtitle.text = "The Star Spangled Bannner";
-            songtitleshadow.text = "The Star Spangled Bannner";
-        }
-        else if (levelnum == (7))
-        {
-            bgRef = bgRef + "gladiators";
-            beatspermeasure = 4;
-            songtitle.text = "Entry of the Gladiators";
-            songtitleshadow.text = "Entry of the Gladiators";
+            bgRef = bgRef + GlobalVariables.data_trackrefs[levelnum];
+            if (GlobalVariables.data_trackrefs[levelnum] == "ballgame" || GlobalVariables.data_trackrefs[levelnum] == "anthem")
+            {
+                beatspermeasure = 3;
+            }
+            songtitle.text = GlobalVariables.data_tracktitles[levelnum][0];
+            songtitleshadow.text = GlobalVariables.data_tracktitles[levelnum][0];
         }
 
         GameObject bgIN = Instantiate(Resources.Load(bgRef) as GameObject, new Vector3(0, 0, 0), Quaternion.identity, bgholder.transform);
@@ -295,7 +270,7 @@ public class GameController : MonoBehaviour
             p3dc_r = puppet_mk22.GetComponent<puppetcontroller_mk22>();
             p3dc_r.setTromboneTex(textureindex);
         }
-        else if (puppetnum == 10)
+        else if (puppetnum == 9 || puppetnum == 10)
         {
             puppet_tromb = Instantiate(puppet_tromb, new Vector3(0, 0, 0), Quaternion.identity, cameraparent.transform);
             puppet_tromb.transform.localPosition = new Vector3(2.5f, -.25f, 4.5f);
@@ -699,34 +674,7 @@ public class GameController : MonoBehaviour
     private void buildLevel(int levelnum)
     {
         trackmovemult = ((tempo / 60) * defaultnotelength);
-        if (levelnum == 0)
-        {
-            tryToLoadLevel("maretest6");
-        }
-        else if (levelnum == 2)
-        {
-            tryToLoadLevel("maretest6");
-        }
-        else if (levelnum == 3)
-        {
-            tryToLoadLevel("eine");
-        }
-        else if (levelnum == 4)
-        {
-            tryToLoadLevel("ballgame");
-        }
-        else if (levelnum == 5)
-        {
-            tryToLoadLevel("entertainer");
-        }
-        else if (levelnum == 6)
-        {
-            tryToLoadLevel("anthem");
-        }
-        else if (levelnum == 7)
-        {
-            tryToLoadLevel("gladiators");
-        }
+        tryToLoadLevel(GlobalVariables.data_trackrefs[levelnum]);
 
         currentnoteindex = 0;
 
@@ -798,6 +746,32 @@ public class GameController : MonoBehaviour
         }
 
         totalscore += Mathf.FloorToInt(roundedtotaltot);
+        allnotescores.Add(new float[] { totaltot, Mathf.FloorToInt(roundedtotaltot) });
+
+        int champlevel = Mathf.FloorToInt(currenthealth / 10);
+        if (champcontroller.healthcounter < champlevel)
+        {
+            champcontroller.advanceCounter(1);
+        }
+        else if (champcontroller.healthcounter > champlevel)
+        {
+            champcontroller.advanceCounter(-1);
+        }
+    }
+
+    private void finishSong()
+    {
+        float perfectscore = 0f;
+        for (int i = 0; i < leveldata.Count; i++)
+        {
+            perfectscore += Mathf.Floor(Mathf.Floor(leveldata[i][1] * 10) * 100f * ((i * .25f) + 1));
+        }
+        GlobalVariables.gameplay_scoretotal = totalscore;
+        GlobalVariables.gameplay_scoreperc = totalscore / perfectscore;
+        GlobalVariables.gameplay_notescores = notescores;
+        GlobalVariables.gameplay_allnotescores = allnotescores;
+        closeCurtains();
+        failpopup.doWinAnimation();
     }
 
     private void doScoreText(int whichtext)
@@ -819,6 +793,7 @@ public class GameController : MonoBehaviour
         {
             finalstr = "Disgusting!";
         }
+        notescores[whichtext]++;
 
         if (whichtext > 1)
         {
@@ -1436,9 +1411,12 @@ public class GameController : MonoBehaviour
         if (currenthealth <= 0.01f)
         {
             healthzerotimer += Time.deltaTime;
-            if (healthzerotimer > 5f)
+            if (healthzerotimer > 5f && !quitting)
             {
                 Debug.Log("GAME OVER!!!");
+                quitting = true;
+                closeCurtains();
+                failpopup.doFailAnimation();
             }
         }
         else if (healthzerotimer > 0f && currenthealth > 0.01f)
@@ -1747,6 +1725,10 @@ public class GameController : MonoBehaviour
                 {
                     getScoreAverage();
                     grabNoteRefs(1); //increment by 1 ofc
+                    if (currentnoteindex > (allnotevals.Count - 1))
+                    {
+                        finishSong();
+                    }
                 }
             }
 
@@ -2065,6 +2047,17 @@ public class GameController : MonoBehaviour
             musictrack.Play();
             paused = false;
             pausecanvas.SetActive(false);
+        }
+        else if (menustate == 2)
+        {
+            quitting = true;
+            closeCurtains();
+        }
+        else if (menustate == 3)
+        {
+            quitting = true;
+            retrying = true;
+            closeCurtains();
         }
 
     }

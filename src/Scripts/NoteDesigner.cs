@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 //on the note prefab: colours the note from its start colour to its end colour
 public class NoteDesigner : MonoBehaviour
@@ -12,6 +13,6 @@ public class NoteDesigner : MonoBehaviour
             lr.startColor = startcolor;
             lr.endColor = endcolor;
         }
-        transform.GetChild(0).GetComponent<SpriteRenderer>().color = startcolor;
+        transform.GetChild(0).GetComponent<Image>().color = startcolor;
     }
 }

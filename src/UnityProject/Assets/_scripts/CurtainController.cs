@@ -51,6 +51,7 @@ public class CurtainController : MonoBehaviour {
 
         spotobj.transform.localPosition = new Vector3(-20f, -20f, 0f);
         fullspotfadeout.alpha = 0.75f;
+        doSpotLightAnim();
 	}
 
 

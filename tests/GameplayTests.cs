@@ -1,0 +1,169 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using Xunit;
+
+public class GameplayTests
+{
+    // a chart made in the level editor: six quarter-beat notes on the middle line half a beat apart,
+    // a background event at beat 3, a last note at beat 7 (tempo 40: a beat is 1.5 s)
+    static List<string> chart(string name)
+    {
+        var c = new List<string> { "scene gameplay GameController.leveleditor=true" };
+        for (int i = 0; i < 6; i++) c.AddRange(new[] { "key N", "key RightArrow", "key N", "key RightArrow" });
+        c.Add("call GameController.clickBG3");
+        c.AddRange(Enumerable.Repeat("key RightArrow", 16));
+        c.AddRange(new[] { "key N", "key RightArrow", "key N", "set GameController.levelnamefield " + name, "press GameController.ui_savebtn" });
+        return c;
+    }
+
+    static Game withSave()
+    {
+        var g = new Game();
+        g.write(0, Game.newSave());
+        return g;
+    }
+
+    static string[] play(List<string> before, params string[] commands) =>
+        before.Concat(new[] { "set SaverLoader.global_saveindex 0", "call SaverLoader.loadSavedGame" }).Concat(commands).ToArray();
+
+    static string before(string output, string scene) => output.Substring(0, output.IndexOf("scene: " + scene));
+
+    static int count(string output, string text) => output.Split(text).Length - 1;
+
+    [Fact]
+    public void level_editor_places_notes_lyrics_and_events_and_saves_and_loads_them()
+    {
+        using var g = new Game();
+        var output = g.run("scene gameplay GameController.leveleditor=true",
+            "key UpArrow", "key UpArrow", "key DownArrow", "key N", "key N", "key RightArrow", "key RightArrow", "key N",
+            "key L", "key Return", "key H", "key I", "key Return",
+            "call GameController.clickBG1", "call GameController.clickBG12", "call GameController.clickBGX",
+            "key RightArrow", "call GameController.clickBG5",
+            "key LeftArrow", "key LeftArrow", "key LeftArrow", "key H", "key J",
+            "key RightArrow", "key RightArrow", "key RightArrow", "key RightArrow", "key K",
+            "key RightArrow", "key RightArrow", "key RightArrow", "key RightArrow", "key N", "key RightArrow", "key N", "key X",
+            "key L", "key Y", "key O", "key Return", "key Z",
+            "hold LeftControl", "key DownArrow", "release LeftControl", "hold LeftShift", "key UpArrow", "key RightArrow", "release LeftShift",
+            "show", "press GameController.ui_savebtn",
+            "set GameController.levelnamefield warmup", "press GameController.ui_savebtn",
+            "scene gameplay GameController.leveleditor=true",
+            "set GameController.levelnamefield warmup", "press GameController.ui_loadbtn", "wait 0.1", "show");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("note doesn't move forwards", output);
+        Assert.Contains("Press L and type a lyric first", output);
+        Assert.Contains("ENTERING hi at 0.5 beat, 13.75 position", output);
+        Assert.Contains("1 notes.", output);
+        Assert.Contains("[!] Found a lyric to delete at 2.25", output);
+        Assert.Contains("editorlengthtext: dur: 0.125\neditorspacingtext: spacing: 250\neditortempotext: tempo: 41", output);
+        Assert.Contains("No level name entered", output);
+        SavedLevel level;
+        using (var f = File.OpenRead(g.file("warmup.tmb"))) level = (SavedLevel)new BinaryFormatter().Deserialize(f);
+        // the note placed, its copy pasted a beat later; the note placed at beat 2 is deleted
+        Assert.Equal(new[] { 0f, 1f }, level.savedleveldata.Select(n => n[0]));
+        Assert.All(level.savedleveldata, n => Assert.Equal(new[] { 0.5f, 13.75f, 0f, 13.75f }, n.Skip(1)));
+        Assert.Equal(new[] { "hi" }, level.lyricstxt);
+        Assert.Equal(new[] { 12f, 5f }, level.bgdata.Select(b => b[1]));
+        Assert.Equal(41f, level.tempo);
+        Assert.Equal(250, level.savednotespacing);
+        var loaded = output.Substring(output.LastIndexOf("scene: gameplay"));
+        Assert.Contains("found level", loaded);
+        Assert.Contains("lyricsholder/singlelyric(Clone)/1: hi", loaded);
+        Assert.Contains("lyricsholder/singlebg(Clone)/0: 5", loaded);
+    }
+
+    [Fact]
+    public void blowing_on_the_notes_scores_them_and_hands_the_results_to_points()
+    {
+        using var g = withSave();
+        // the trigger is held from just before the music starts: the breath runs out between notes
+        var output = g.run(play(chart("warmup"), "scene gameplay", "show", "wait 2.9", "axis GamepadRT 1", "wait 4", "show", "wait 7.7", "show", "wait 6", "show"));
+        var gameplay = before(output, "points");
+        Assert.DoesNotContain("Exception", gameplay);
+        Assert.Contains("songtitle: Warm-Up", gameplay);
+        Assert.Contains("100 / 200 / 6.25", gameplay);
+        Assert.Contains("100 / 500 / 6.25", gameplay);
+        Assert.Contains("popuptext: PERFECT!", gameplay);
+        Assert.Contains("multtext: 5x", gameplay);
+        Assert.Contains("WAH!", gameplay);
+        Assert.Contains("OUT OF BREATH", gameplay);
+        Assert.Contains("textt: COMPLETE", gameplay);
+        // points reads the hand-over: every note, the total and a perfect play's share (S)
+        Assert.Contains("scene: points\n100 / 200\n100 / 250\n100 / 300\n100 / 350\n100 / 400\n100 / 450\n100 / 500\n", output);
+        Assert.Contains("Called checkForUpdatedScore(warmup,2450,S)", output);
+        Assert.Contains("txt_perfectos: 7", output);
+        Assert.Contains("Would have returned 375 toots", output);
+    }
+
+    [Fact]
+    public void nobody_blowing_fails_once_and_goes_back_to_levelselect()
+    {
+        using var g = withSave();
+        var output = g.run(play(chart("warmup"), "scene gameplay", "wait 12.5", "show", "wait 2"));
+        var gameplay = before(output, "levelselect");
+        Assert.Equal(6, count(gameplay, "0 / 0 / -18.75"));
+        Assert.Contains("popuptext: Disgusting!", gameplay);
+        Assert.Equal(1, count(gameplay, "GAME OVER!!!"));
+        Assert.Contains("textt: FAILURE", gameplay);
+        Assert.DoesNotContain("scene: points", output);
+    }
+
+    [Fact]
+    public void pause_stops_the_song_resume_goes_on_retry_restarts_and_quit_goes_to_levelselect()
+    {
+        using var g = withSave();
+        var output = g.run(play(chart("warmup"), "scene gameplay", "wait 3.5", "call GameController.pauseMenu 1", "wait 5",
+            "call GameController.pauseMenu 0", "wait 1", "call GameController.pauseMenu 3", "wait 1.5",
+            "call GameController.pauseMenu 2", "wait 1.5"));
+        var paused = output.Substring(output.IndexOf("doing menu: 1"));
+        Assert.Equal(1, count(output.Substring(0, output.IndexOf("doing menu: 1")), "/ -18.75"));
+        Assert.DoesNotContain("/ -18.75", paused.Substring(0, paused.IndexOf("doing menu: 0")));
+        Assert.Contains("/ -18.75", paused.Substring(paused.IndexOf("doing menu: 0")));
+        // retry plays gameplay again (the song goes on under the closing curtains), quit goes to levelselect
+        Assert.Matches(@"doing menu: 3\n(.*\n)*?scene: gameplay\n(.*\n)*?doing menu: 2\nscene: levelselect", output);
+    }
+
+    [Fact]
+    public void free_play_has_no_song_and_no_score_blowing_plays_notes_and_quit_goes_home()
+    {
+        using var g = new Game();
+        var output = g.run("set GlobalVariables.scene_destination freeplay", "scene gameplay GameController.controllermode=false",
+            "mouse 960 540", "button 0 down", "wait 5.1", "button 0 up", "wait 4.1", "show", "call GameController.pauseMenu 2", "wait 1.5");
+        var gameplay = before(output, "home");
+        Assert.DoesNotContain("Exception", gameplay);
+        Assert.Contains("closest index: 7", gameplay);
+        Assert.Contains("OUT OF BREATH", gameplay);
+        Assert.Contains("breath back", gameplay);
+        Assert.Contains("songtitle: #TromboneChamp", gameplay);
+        Assert.DoesNotContain("ui_score", gameplay);
+        Assert.DoesNotContain("tmb", gameplay);
+        Assert.Contains("doing menu: 2\nscene: home", output);
+    }
+
+    [Fact]
+    public void every_character_loads_its_puppet_dances_and_blows()
+    {
+        using var g = new Game();
+        var commands = Enumerable.Range(0, 10).SelectMany(c => new[] { "set GlobalVariables.chosen_character " + c,
+            "scene gameplay GameController.controllermode=false", "mouse 960 540", "button 0 down", "wait 3.5", "button 0 up", "wait 0.1" });
+        var output = g.run(commands.ToArray());
+        Assert.Equal(10, count(output, "scene: gameplay"));
+        Assert.DoesNotContain("Exception", output);
+    }
+
+    [Fact]
+    public void the_chosen_track_plays_its_own_chart_and_title_and_the_last_one_ends_in_finallevel_fail()
+    {
+        using var g = withSave();
+        var output = g.run(play(new List<string> { "scene gameplay GameController.leveleditor=true", "key N", "key RightArrow", "key N",
+            "set GameController.levelnamefield einefinal", "press GameController.ui_savebtn" },
+            "set GlobalVariables.chosen_track_index 29", "scene gameplay", "show", "axis GamepadRT 1", "wait 6"));
+        var gameplay = output.Substring(output.LastIndexOf("scene: gameplay"));
+        Assert.Contains(g.file("einefinal.tmb") + "\nfound level", gameplay);
+        Assert.Contains("songtitle: Eine Kleine (CHAMP MIX)", gameplay);
+        Assert.Contains("100 / 200 / 6.25", gameplay);
+        Assert.Contains("scene: finallevel_fail", gameplay);
+        Assert.DoesNotContain("scene: points", gameplay);
+    }
+}
