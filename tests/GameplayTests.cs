@@ -128,8 +128,8 @@ public class GameplayTests
     public void free_play_has_no_song_and_no_score_blowing_plays_notes_and_quit_goes_home()
     {
         using var g = new Game();
-        var output = g.run("set GlobalVariables.scene_destination freeplay", "scene gameplay GameController.controllermode=false",
-            "mouse 960 540", "button 0 down", "wait 5.1", "button 0 up", "wait 4.1", "show", "call GameController.pauseMenu 2", "wait 1.5");
+        var output = g.run("set GlobalVariables.scene_destination freeplay", "mouse 1280 720", "scene gameplay GameController.controllermode=false",
+            "button 0 down", "wait 5.1", "button 0 up", "wait 4.1", "show", "call GameController.pauseMenu 2", "wait 1.5");
         var gameplay = before(output, "home");
         Assert.DoesNotContain("Exception", gameplay);
         Assert.Contains("closest index: 7", gameplay);
