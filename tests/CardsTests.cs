@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -250,8 +248,7 @@ public class CardsTests
     public void at_six_sets_the_demon_takes_all_fifty_and_the_chest_takes_10_clicks_with_reducechestclicks()
     {
         using var g = new Game();
-        var settings = new SavedSettings { acc_reducechestclicks = true, sensitivity = 1 };
-        using (var f = File.Create(g.file("tchamp_settingsv100.dat"))) new BinaryFormatter().Serialize(f, settings);
+        g.write(new SavedSettings { acc_reducechestclicks = true, sensitivity = 1 });
         var s = save(0, 0, "all=1", "5=2");
         s.progression_demon_met = true;
         s.progression_demon_sets = 6;

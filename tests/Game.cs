@@ -54,10 +54,13 @@ public sealed class Game : IDisposable
         return save;
     }
 
-    public void write(int slot, SavedCardCollection save)
+    public void write(int slot, SavedCardCollection save) => write("tchamp_savev100_" + slot + ".dat", save);
+    public void write(SavedSettings settings) => write("tchamp_settingsv100.dat", settings);
+
+    void write(string name, object o)
     {
-        using var f = File.Create(file("tchamp_savev100_" + slot + ".dat"));
-        new BinaryFormatter().Serialize(f, save);
+        using var f = File.Create(file(name));
+        new BinaryFormatter().Serialize(f, o);
     }
 
     public void Dispose() { try { Directory.Delete(data, true); } catch (IOException) { } }

@@ -1,6 +1,4 @@
-using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
 using Xunit;
 
 public class TootVesselTests
@@ -20,8 +18,7 @@ public class TootVesselTests
     {
         var g = new Game();
         g.write(0, save);
-        using var f = File.Create(g.file("tchamp_settingsv100.dat"));
-        new BinaryFormatter().Serialize(f, new SavedSettings { jumpscare = jumpscare, acc_reducechestclicks = fewclicks, acc_unlockhatches = unlockhatches });
+        g.write(new SavedSettings { jumpscare = jumpscare, acc_reducechestclicks = fewclicks, acc_unlockhatches = unlockhatches });
         return g;
     }
 
