@@ -49,14 +49,12 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         Vector3[] points = new Vector3[2];
-        public int positionCount { get => points.Length; set => Array.Resize(ref points, value); }
         // a blank line has as many points as the scripts set
         public void SetPosition(int index, Vector3 p)
         {
             if (index >= points.Length) Array.Resize(ref points, index + 1);
             points[index] = p;
         }
-        public Vector3 GetPosition(int index) => points[index];
         public Color startColor = Color.white, endColor = Color.white;
         internal override Component cloneComponent()
         {
@@ -76,16 +74,14 @@ namespace UnityEngine
     {
         readonly Dictionary<int, string> layers = new Dictionary<int, string>();
         public void Play(string stateName, int layer = 0) => layers[layer] = stateName;
-        public string state(int layer) => layers.TryGetValue(layer, out var s) ? s : "";
     }
 
     public class Rigidbody : Component
     {
         public Vector3 velocity, angularVelocity;
-        public bool sleeping { get; private set; }
-        public void AddForce(Vector3 force) { velocity += force; sleeping = false; }
-        public void Sleep() { sleeping = true; velocity = angularVelocity = Vector3.zero; }
-        public void WakeUp() => sleeping = false;
+        public void AddForce(Vector3 force) => velocity += force;
+        public void Sleep() => velocity = angularVelocity = Vector3.zero;
+        public void WakeUp() { }
     }
 
     public class ParticleSystem : Component
@@ -151,7 +147,6 @@ namespace UnityEngine
         static readonly List<AudioSource> playing = new List<AudioSource>();
         public AudioClip clip;
         public float volume = 1f, pitch = 1f, time;
-        public bool loop;
         float delay = -1f;
         bool paused;
         public bool isPlaying => playing.Contains(this) && delay < 0f;
@@ -185,6 +180,5 @@ namespace UnityEngine.Audio
     {
         readonly Dictionary<string, float> values = new Dictionary<string, float>();
         public bool SetFloat(string name, float value) { values[name] = value; return true; }
-        public bool GetFloat(string name, out float value) => values.TryGetValue(name, out value);
     }
 }

@@ -153,13 +153,8 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) => Host.invoke(this, methodName, time, -1f);
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Host.invoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => Host.cancelInvoke(this, null);
         public void CancelInvoke(string methodName) => Host.cancelInvoke(this, methodName);
-        public bool IsInvoking(string methodName) => Host.isInvoking(this, methodName);
         public Coroutine StartCoroutine(IEnumerator routine) => Host.startCoroutine(this, routine);
-        public void StopCoroutine(Coroutine c) => Host.stopCoroutine(c);
-        public void StopAllCoroutines() => Host.stopCoroutines(this);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class Transform : Component, IEnumerable
@@ -229,19 +224,6 @@ namespace UnityEngine
         public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            if (relativeTo == Space.Self) Rotate(eulers);
-            else rotation = Quaternion.Euler(eulers) * rotation;
-        }
-        public void Rotate(Vector3 axis, float angle) => localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            var q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
 
         void makeChildren()
         {
@@ -281,8 +263,6 @@ namespace UnityEngine
         }
     }
 
-    public enum Space { World, Self }
-
     public class UnityException : Exception { public UnityException(string m) : base(m) { } }
 
     public class YieldInstruction { }
@@ -300,5 +280,4 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 }

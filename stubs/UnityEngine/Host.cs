@@ -30,7 +30,6 @@ namespace UnityEngine
         public static Action tweens;            // LeanTween's frame step
         public static Action<string> sceneLoader; // the player's scene table
         public static bool quitRequested;
-        public static int exceptions;
 
         static string pendingScene;
         static bool loading;
@@ -51,7 +50,6 @@ namespace UnityEngine
 
         public static void report(Exception e)
         {
-            exceptions++;
             if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
             Console.WriteLine("Exception: " + e.GetType().Name + ": " + e.Message + " " + (e.StackTrace ?? "").Split('\n').FirstOrDefault()?.Trim());
         }
@@ -315,8 +313,6 @@ namespace UnityEngine
             invocations.Add(new Invocation { target = m, method = name, at = Time.time + time, rate = rate });
         internal static void cancelInvoke(MonoBehaviour m, string name) =>
             invocations.RemoveAll(i => i.target == (object)m && (name == null || i.method == name));
-        internal static bool isInvoking(MonoBehaviour m, string name) =>
-            invocations.Any(i => i.target == (object)m && i.method == name);
 
         // ---- coroutines
         internal static Coroutine startCoroutine(MonoBehaviour m, IEnumerator e)
@@ -327,8 +323,6 @@ namespace UnityEngine
             if (!c.done) coroutines.Add(c);
             return c;
         }
-        internal static void stopCoroutine(Coroutine c) { if (c != null) { c.done = true; coroutines.Remove(c); } }
-        internal static void stopCoroutines(MonoBehaviour m) => coroutines.RemoveAll(c => c.owner == (object)m);
 
         static void step(Coroutine c)
         {

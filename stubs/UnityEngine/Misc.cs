@@ -17,7 +17,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine(message);
         public static void LogError(object message) => Console.WriteLine(message);
     }
 
@@ -57,7 +56,6 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static FullScreenMode fullScreenMode { get; private set; } = FullScreenMode.FullScreenWindow;
         public static Resolution[] resolutions => new[]
         {
             new Resolution { width = 800, height = 600 }, new Resolution { width = 1280, height = 720 },
@@ -67,7 +65,7 @@ namespace UnityEngine
         };
         public static void SetResolution(int w, int h, FullScreenMode mode)
         {
-            width = w; height = h; fullScreenMode = mode;
+            width = w; height = h;
         }
     }
 
@@ -90,11 +88,11 @@ namespace UnityEngine
         public bool enabled;
     }
 
-    /// <summary>The player sets what is held; edges (down/up) last one frame.</summary>
+    /// <summary>The player sets what is held; a press (key or button down) lasts one frame.</summary>
     public static class Input
     {
-        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-        static readonly bool[] buttons = new bool[3], buttonsDown = new bool[3], buttonsUp = new bool[3];
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
+        static readonly bool[] buttons = new bool[3], buttonsDown = new bool[3];
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         public static Vector3 mousePosition = new Vector3(960, 540, 0);
         public static Vector2 mouseScrollDelta;
@@ -102,26 +100,23 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode k) => held.Contains(k);
         public static bool GetKeyDown(KeyCode k) => down.Contains(k);
-        public static bool GetKeyUp(KeyCode k) => up.Contains(k);
         public static bool GetMouseButton(int b) => buttons[b];
         public static bool GetMouseButtonDown(int b) => buttonsDown[b];
-        public static bool GetMouseButtonUp(int b) => buttonsUp[b];
         public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0f;
 
         public static void press(KeyCode k) { if (held.Add(k)) down.Add(k); }
-        public static void release(KeyCode k) { if (held.Remove(k)) up.Add(k); }
+        public static void release(KeyCode k) => held.Remove(k);
         public static void button(int b, bool isDown)
         {
-            if (buttons[b] == isDown) return;
+            if (isDown && !buttons[b]) buttonsDown[b] = true;
             buttons[b] = isDown;
-            (isDown ? buttonsDown : buttonsUp)[b] = true;
         }
         public static void setAxis(string name, float v) => axes[name] = v;
 
         internal static void endFrame()
         {
-            down.Clear(); up.Clear();
-            Array.Clear(buttonsDown); Array.Clear(buttonsUp);
+            down.Clear();
+            Array.Clear(buttonsDown);
             mouseScrollDelta = Vector2.zero;
         }
     }
@@ -153,7 +148,6 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public float orthographicSize = 5f, fieldOfView = 60f;
-        public bool orthographic = true;
         static Camera mainCam;
 
         /// <summary>Rule 4: the scene's camera, made blank on first use.</summary>
@@ -181,6 +175,5 @@ namespace UnityEngine.SceneManagement
     {
         public static void LoadScene(string name) => Host.LoadScene(name);
         public static void LoadScene(int index) => Host.LoadScene("#" + index);
-        public static Scene GetActiveScene() => Host.scene;
     }
 }
