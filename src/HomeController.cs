@@ -202,6 +202,8 @@ public class HomeController : MonoBehaviour
         set_drp_baboon_qty.value = GlobalVariables.localsettings.baboonqty;
         set_drp_baboon_pref.value = GlobalVariables.localsettings.baboonpref;
         set_drp_fullscreenmode.value = GlobalVariables.localsettings.fullscreenmode;
+        last_chosen_screenmode = GlobalVariables.localsettings.fullscreenmode;
+        last_chosen_vsync = GlobalVariables.localsettings.vsync;
         homescreen_latency = GlobalVariables.localsettings.latencyadjust;
 
         set_tog_accessb_jumpscare.isOn = !GlobalVariables.localsettings.jumpscare;

@@ -159,14 +159,15 @@ public class MenuTests
     public void a_resolution_change_is_kept_when_confirmed_and_reverted_after_the_countdown()
     {
         using var g = new Game();
+        g.write(new SavedSettings { fullscreenmode = 1, vsync = true });
         var output = home(g, "call HomeController.btnclick7", "wait 1", "set HomeController.set_drp_resolution 0", "call HomeController.changeGraphicSetting", "wait 2", "show", "wait 7",
-            "set HomeController.set_drp_resolution 2", "set HomeController.set_tog_vsync true", "call HomeController.changeGraphicSetting",
+            "set HomeController.set_drp_resolution 3", "call HomeController.changeGraphicSetting",
             "call HomeController.confirmResChange", "wait 9", "call HomeController.hideSettings", "wait 1");
-        Assert.Contains("applying settings: 1280x720 / 0 / False\ncountdowntext: 5", output);
-        Assert.Contains("reverting to last res: 2560x1440\napplying settings: 2560x1440 / 0 / False", output);
-        Assert.Contains("applying settings: 1920x1080 / 0 / True\nresolution countdown CONFIRMED!\nUpdating settings file.", output);
+        Assert.Contains("applying settings: 1280x720 / 1 / True\ncountdowntext: 5", output);
+        Assert.Contains("reverting to last res: 1920x1080\napplying settings: 1920x1080 / 1 / True", output);
+        Assert.Contains("applying settings: 2560x1440 / 1 / True\nresolution countdown CONFIRMED!\nUpdating settings file.", output);
         var s = g.settings();
-        Assert.Equal((1920, 1080, true), (s.res_w, s.res_h, s.vsync));
+        Assert.Equal((2560, 1440, 1, true), (s.res_w, s.res_h, s.fullscreenmode, s.vsync));
     }
 
     [Fact]
