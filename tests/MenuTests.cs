@@ -37,7 +37,9 @@ public class MenuTests
         var save = g.save(1);
         Assert.Equal(100, save.data_trackscores.Length);
         Assert.Equal(GlobalVariables.data_trackrefs, save.data_trackscores.Take(GlobalVariables.data_trackrefs.Length).Select(r => r[0]));
+        Assert.All(save.data_trackscores, r => Assert.Equal(new[] { "-", "0", "0", "0", "0", "0" }, r.Skip(1)));
         Assert.Equal(3, save.demonask.Distinct().Count());
+        Assert.All(save.demonask, a => Assert.InRange(a, 0, 49));
         Assert.True(File.Exists(g.file("tchamp_savev100_1_BACKUP.dat")));
         Assert.EndsWith("scene: first_time_story\n(scene first_time_story has no script in the sources: it is empty)\n", output);
     }

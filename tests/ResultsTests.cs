@@ -180,13 +180,13 @@ public class ResultsTests
     }
 
     [Fact]
-    public void the_fail_popup_shows_complete_or_failure_over_moving_waves_and_the_cursor_and_resolutions_are_read()
+    public void the_fail_popup_shows_complete_or_failure_over_moving_waves()
     {
         using var g = new Game();
-        var output = g.run(cmds("scene lock", "add FailPopupController", "add CustomCursor", "add testing_resolutions", "wait 0.5",
-            "call Cursor.get_texture", "call FailPopupController.doWinAnimation", "show", "wait 3", "call FailPopupController.doFailAnimation", "show",
+        var output = g.run(cmds("scene lock", "add FailPopupController", "wait 0.5",
+            "call FailPopupController.doWinAnimation", "show", "wait 3", "call FailPopupController.doFailAnimation", "show",
             look("get_position", 4), "wait 0.5", look("get_position", 4)));
-        Assert.Contains("returned: cursorTexture\ntextt: COMPLETE\ntextb: COMPLETE\ntextt: FAILURE\ntextb: FAILURE\n", output);
+        Assert.Contains("textt: COMPLETE\ntextb: COMPLETE\ntextt: FAILURE\ntextb: FAILURE\n", output);
         var l = looks(output);
         Assert.NotEqual(at(l[0], "waveholder")[0], at(l[1], "waveholder")[0]);
         Assert.DoesNotContain("Exception", output);

@@ -18,7 +18,6 @@ public class LTDescr
     internal Func<float> getFrom;     // read when the tween starts
     internal Action<float, float> apply; // (from, eased ratio between from and to)
     internal float from, to;
-    internal Action onUpdateHook;
     Action<float> onUpdate;
     Action onComplete;
 

@@ -89,7 +89,7 @@ public static class Player
         }
         var row = table[at];
         var all = row.values.Concat(values).ToList();
-        Host.openScene(name, at, () =>
+        Host.openScene(name, () =>
         {
             foreach (var (obj, t) in row.controllers.Where(k => k.type != null))
             {

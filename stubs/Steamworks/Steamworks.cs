@@ -1,5 +1,5 @@
 // Stand-in for Steamworks.NET: no server is ever contacted. Achievements unlocked are kept in memory,
-// can be listed, and each new one is announced on standard output, as Steam's overlay shows it.
+// and each new one is announced on standard output, as Steam's overlay shows it.
 using System;
 using System.Collections.Generic;
 
@@ -18,7 +18,6 @@ namespace Steamworks
     public static class SteamUserStats
     {
         static readonly List<string> unlocked = new List<string>();
-        public static IReadOnlyList<string> achievements => unlocked;
 
         public static bool SetAchievement(string name)
         {

@@ -20,7 +20,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material[] mats;
-        public bool enabled = true;
         public Material material
         {
             get => materials[0];
@@ -86,13 +85,11 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
         float rate = 10f;
         Burst[] bursts = new Burst[0];
         Color startColor = Color.white;
 
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Play() { }
         public void Clear() { }
         public EmissionModule emission => new EmissionModule(this);
         public MainModule main => new MainModule(this);
@@ -149,7 +146,6 @@ namespace UnityEngine
         public float volume = 1f, pitch = 1f, time;
         float delay = -1f;
         bool paused;
-        public bool isPlaying => playing.Contains(this) && delay < 0f;
 
         // Play restarts the clip, or resumes it after Pause
         public void Play()

@@ -42,10 +42,7 @@ namespace UnityEngine
         internal bool blank, prefab, childrenMade;
         internal Scene scene;
         bool active = true;
-        public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-        public GameObject(string name) : this(name, false) { }
         internal GameObject(string name, bool blank, bool prefab = false)
         {
             this.name = name;
@@ -122,7 +119,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type t) => gameObject.GetComponent(t);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
@@ -144,7 +140,6 @@ namespace UnityEngine
                 if (this is MonoBehaviour m && gameObject.activeInHierarchy) Host.call(m, value ? "OnEnable" : "OnDisable");
             }
         }
-        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -157,7 +152,7 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => Host.startCoroutine(this, routine);
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentT;
         internal readonly List<Transform> children = new List<Transform>();
@@ -177,7 +172,6 @@ namespace UnityEngine
             set => SetParent(value, true);
         }
 
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             Vector3 pos = position; Quaternion rot = rotation; Vector3 scl = lossyScale;
@@ -241,7 +235,6 @@ namespace UnityEngine
             if (index < 0 || index >= children.Count) throw new UnityException("Transform child out of bounds");
             return children[index];
         }
-        public IEnumerator GetEnumerator() { makeChildren(); return children.ToList().GetEnumerator(); }
         public void SetAsLastSibling()
         {
             if (parentT == null) return;
@@ -265,19 +258,16 @@ namespace UnityEngine
 
     public class UnityException : Exception { public UnityException(string m) : base(m) { } }
 
-    public class YieldInstruction { }
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal float waitUntil;
         internal bool done;
     }
-
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 }

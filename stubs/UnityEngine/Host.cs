@@ -14,7 +14,6 @@ namespace UnityEngine
     public sealed class Scene
     {
         public string name;
-        public int buildIndex;
         public readonly List<GameObject> objects = new List<GameObject>();
         internal readonly List<MonoBehaviour> scripts = new List<MonoBehaviour>();
     }
@@ -78,11 +77,11 @@ namespace UnityEngine
         public static void LoadScene(string name) => pendingScene = name;
 
         /// <summary>Replaces the scene now: the player's scene table creates the controllers in make.</summary>
-        public static void openScene(string name, int buildIndex, Action make)
+        public static void openScene(string name, Action make)
         {
             foreach (var go in scene.objects.ToList()) kill(go);
             invocations.Clear(); coroutines.Clear(); toDestroy.Clear(); toAwake.Clear();
-            scene = new Scene { name = name, buildIndex = buildIndex };
+            scene = new Scene { name = name };
             loading = true;
             make();
             loading = false;
@@ -165,9 +164,7 @@ namespace UnityEngine
             parent.children.Add(go.transform);
         }
 
-        static bool serialized(FieldInfo f) =>
-            !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized &&
-            (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null);
+        static bool serialized(FieldInfo f) => f.IsPublic && !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized;
 
         /// <summary>Rule 1: serialized fields of engine-object types left null are filled.</summary>
         public static void fill(MonoBehaviour m)
@@ -240,7 +237,7 @@ namespace UnityEngine
 
         static GameObject cloneTree(GameObject src, Dictionary<object, object> map)
         {
-            var go = new GameObject(src.name, src.blank) { tag = src.tag };
+            var go = new GameObject(src.name, src.blank);
             map[src] = go;
             var t = go.transform; var st = src.transform;
             map[st] = t;

@@ -127,8 +127,7 @@ namespace UnityEngine
     public static class Cursor
     {
         public static CursorLockMode lockState;
-        public static Texture2D texture { get; private set; }
-        public static void SetCursor(Texture2D t, Vector2 hotspot, CursorMode mode) => texture = t;
+        public static void SetCursor(Texture2D t, Vector2 hotspot, CursorMode mode) { }
     }
 
     public static class Resources

@@ -1,6 +1,5 @@
 // Stand-in for Unity's UI (UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems, Canvas and
-// CanvasGroup): only the members src/ calls. Controls keep their values and fire onValueChanged when a
-// value changes, as Unity's do.
+// CanvasGroup): only the members src/ calls. Controls keep their values.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,20 +8,12 @@ using UnityEngine.Events;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     public class UnityEvent
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction a) => listeners.Add(a);
         public void Invoke() { foreach (var a in listeners.ToList()) a(); }
-    }
-
-    public class UnityEvent<T0>
-    {
-        readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> a) => listeners.Add(a);
-        public void Invoke(T0 v) { foreach (var a in listeners.ToList()) a(v); }
     }
 }
 
@@ -31,7 +22,6 @@ namespace UnityEngine
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
-        public bool interactable = true, blocksRaycasts = true;
     }
 
     public sealed class Canvas : Behaviour
@@ -104,26 +94,12 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        public class ToggleEvent : UnityEvent<bool> { }
-        public ToggleEvent onValueChanged { get; private set; } = new ToggleEvent();
-        bool on = true;
-        public bool isOn
-        {
-            get => on;
-            set { if (on == value) return; on = value; onValueChanged.Invoke(value); }
-        }
+        public bool isOn { get; set; } = true;
     }
 
     public class Slider : Selectable
     {
-        public class SliderEvent : UnityEvent<float> { }
-        public SliderEvent onValueChanged { get; private set; } = new SliderEvent();
-        float v;
-        public float value
-        {
-            get => v;
-            set { if (value == v) return; v = value; onValueChanged.Invoke(value); }
-        }
+        public float value { get; set; }
     }
 
     public class Dropdown : Selectable
@@ -133,8 +109,6 @@ namespace UnityEngine.UI
             public string text;
             public OptionData(string text) { this.text = text; }
         }
-        public class DropdownEvent : UnityEvent<int> { }
-        public DropdownEvent onValueChanged { get; private set; } = new DropdownEvent();
         public List<OptionData> options = new List<OptionData>();
         int v;
         public int value
@@ -143,10 +117,7 @@ namespace UnityEngine.UI
             set
             {
                 // a blank dropdown's options are the scene's: it takes any value until the scripts give it options
-                var n = options.Count == 0 ? value : Mathf.Clamp(value, 0, options.Count - 1);
-                if (n == v) return;
-                v = n;
-                onValueChanged.Invoke(n);
+                v = options.Count == 0 ? value : Mathf.Clamp(value, 0, options.Count - 1);
             }
         }
         public void ClearOptions() { options.Clear(); v = 0; }
@@ -155,15 +126,9 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public class OnChangeEvent : UnityEvent<string> { }
-        public OnChangeEvent onValueChanged { get; private set; } = new OnChangeEvent();
         public bool isFocused { get; internal set; }
         string t = "";
-        public string text
-        {
-            get => t;
-            set { var n = value ?? ""; if (n == t) return; t = n; onValueChanged.Invoke(n); }
-        }
+        public string text { get => t; set => t = value ?? ""; }
     }
 
     public class CanvasScaler : Behaviour
