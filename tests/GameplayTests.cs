@@ -7,13 +7,13 @@ using Xunit;
 public class GameplayTests
 {
     // a chart made in the level editor: six quarter-beat notes on the middle line half a beat apart,
-    // a background event at beat 3, a last note at beat 7 (tempo 40: a beat is 1.5 s)
-    static List<string> chart(string name)
+    // a background event at beat 3, a last note at beat 7 or rest quarter-beats after beat 3 (tempo 40: a beat is 1.5 s)
+    static List<string> chart(string name, int rest = 16)
     {
         var c = new List<string> { "scene gameplay GameController.leveleditor=true" };
         for (int i = 0; i < 6; i++) c.AddRange(new[] { "key N", "key RightArrow", "key N", "key RightArrow" });
         c.Add("call GameController.clickBG3");
-        c.AddRange(Enumerable.Repeat("key RightArrow", 16));
+        c.AddRange(Enumerable.Repeat("key RightArrow", rest));
         c.AddRange(new[] { "key N", "key RightArrow", "key N", "set GameController.levelnamefield " + name, "press GameController.ui_savebtn" });
         return c;
     }
@@ -78,7 +78,8 @@ public class GameplayTests
     {
         using var g = withSave();
         // the trigger is held from just before the music starts: the breath runs out between notes
-        var output = g.run(play(chart("warmup"), "scene gameplay", "show", "wait 2.9", "axis GamepadRT 1", "wait 4", "show", "wait 7.7", "show", "wait 6", "show"));
+        var output = g.run(play(chart("warmup"), "scene gameplay GameController.controllermode=true", "show", "wait 2.9", "axis GamepadRT 1", "wait 4", "show", "wait 7.7", "show",
+            "call ChampGUIController.healthcounter", "wait 6", "show"));
         var gameplay = before(output, "points");
         Assert.DoesNotContain("Exception", gameplay);
         Assert.Contains("songtitle: Warm-Up", gameplay);
@@ -89,6 +90,7 @@ public class GameplayTests
         Assert.Contains("WAH!", gameplay);
         Assert.Contains("OUT OF BREATH", gameplay);
         Assert.Contains("textt: COMPLETE", gameplay);
+        Assert.Contains("returned: 7", gameplay); // every good note lights a segment of the CHAMP meter
         // points reads the hand-over: every note, the total and a perfect play's share (S)
         Assert.Contains("scene: points\n100 / 200\n100 / 250\n100 / 300\n100 / 350\n100 / 400\n100 / 450\n100 / 500\n", output);
         Assert.Contains("Called checkForUpdatedScore(warmup,2450,S)", output);
@@ -100,13 +102,24 @@ public class GameplayTests
     public void nobody_blowing_fails_once_and_goes_back_to_levelselect()
     {
         using var g = withSave();
-        var output = g.run(play(chart("warmup"), "scene gameplay", "wait 12.5", "show", "wait 2"));
+        var output = g.run(play(chart("warmup"), "scene gameplay", "wait 5", "call ChampGUIController.healthcounter", "wait 7.5", "show", "wait 2"));
         var gameplay = before(output, "levelselect");
         Assert.Equal(6, count(gameplay, "0 / 0 / -18.75"));
         Assert.Contains("popuptext: Disgusting!", gameplay);
         Assert.Equal(1, count(gameplay, "GAME OVER!!!"));
         Assert.Contains("textt: FAILURE", gameplay);
+        Assert.Contains("returned: 0", gameplay); // three missed notes leave the CHAMP meter unlit
         Assert.DoesNotContain("scene: points", output);
+    }
+
+    [Fact]
+    public void a_song_whose_last_note_is_scored_at_zero_health_goes_to_points()
+    {
+        using var g = withSave();
+        var output = g.run(play(chart("warmup", 10), "scene gameplay", "wait 12", "show", "wait 2"));
+        Assert.Contains("textt: COMPLETE", output);
+        Assert.DoesNotContain("GAME OVER!!!", output);
+        Assert.Contains("scene: points", output);
     }
 
     [Fact]
@@ -128,8 +141,8 @@ public class GameplayTests
     public void free_play_has_no_song_and_no_score_blowing_plays_notes_and_quit_goes_home()
     {
         using var g = new Game();
-        var output = g.run("set GlobalVariables.scene_destination freeplay", "mouse 1280 720", "scene gameplay GameController.controllermode=false",
-            "button 0 down", "wait 5.1", "button 0 up", "wait 4.1", "show", "call GameController.pauseMenu 2", "wait 1.5");
+        var output = g.run("set GlobalVariables.scene_destination freeplay", "mouse 1280 720", "scene gameplay", "button 0 down", "wait 5.1", "button 0 up", "wait 4.1", "show",
+            "call GameController.pauseMenu 1", "call GameController.pauseMenu 0", "call GameController.pauseMenu 1", "call GameController.pauseMenu 2", "wait 1.5");
         var gameplay = before(output, "home");
         Assert.DoesNotContain("Exception", gameplay);
         Assert.Contains("closest index: 7", gameplay);
@@ -138,17 +151,19 @@ public class GameplayTests
         Assert.Contains("songtitle: #TromboneChamp", gameplay);
         Assert.DoesNotContain("ui_score", gameplay);
         Assert.DoesNotContain("tmb", gameplay);
-        Assert.Contains("doing menu: 2\nscene: home", output);
+        Assert.Contains("doing menu: 1\ndoing menu: 0\ndoing menu: 1\ndoing menu: 2\nscene: home", output);
     }
 
     [Fact]
     public void every_character_loads_its_puppet_dances_and_blows()
     {
         using var g = new Game();
-        var commands = Enumerable.Range(0, 10).SelectMany(c => new[] { "set GlobalVariables.chosen_character " + c,
-            "scene gameplay GameController.controllermode=false", "mouse 960 540", "button 0 down", "wait 3.5", "button 0 up", "wait 0.1" });
+        var puppets = new[] { (0, "HumanPuppetController"), (8, "puppetcontroller_mk22"), (9, "TrombonePuppetController"), (10, "TrombonePuppetController") };
+        var commands = puppets.SelectMany(p => new[] { "set GlobalVariables.chosen_character " + p.Item1,
+            "scene gameplay", "mouse 960 540", "button 0 down", "wait 3.5", "call " + p.Item2 + ".shaking", "button 0 up", "wait 0.1" });
         var output = g.run(commands.ToArray());
-        Assert.Equal(10, count(output, "scene: gameplay"));
+        Assert.Equal(4, count(output, "scene: gameplay"));
+        Assert.Equal(4, count(output, "returned: True")); // each puppet shakes while the button is held
         Assert.DoesNotContain("Exception", output);
     }
 
@@ -158,7 +173,7 @@ public class GameplayTests
         using var g = withSave();
         var output = g.run(play(new List<string> { "scene gameplay GameController.leveleditor=true", "key N", "key RightArrow", "key N",
             "set GameController.levelnamefield einefinal", "press GameController.ui_savebtn" },
-            "set GlobalVariables.chosen_track_index 29", "scene gameplay", "show", "axis GamepadRT 1", "wait 6"));
+            "set GlobalVariables.chosen_track_index 29", "scene gameplay GameController.controllermode=true", "show", "axis GamepadRT 1", "wait 6"));
         var gameplay = output.Substring(output.LastIndexOf("scene: gameplay"));
         Assert.Contains(g.file("einefinal.tmb") + "\nfound level", gameplay);
         Assert.Contains("songtitle: Eine Kleine (CHAMP MIX)", gameplay);

@@ -748,12 +748,11 @@ public class GameController : MonoBehaviour
         totalscore += Mathf.FloorToInt(roundedtotaltot);
         allnotescores.Add(new float[] { totaltot, Mathf.FloorToInt(roundedtotaltot) });
 
-        int champlevel = Mathf.FloorToInt(currenthealth / 10);
-        if (champcontroller.healthcounter < champlevel)
+        if (healthbonus > 0)
         {
             champcontroller.advanceCounter(1);
         }
-        else if (champcontroller.healthcounter > champlevel)
+        else if (healthbonus < 0)
         {
             champcontroller.advanceCounter(-1);
         }
@@ -1411,7 +1410,7 @@ public class GameController : MonoBehaviour
         if (currenthealth <= 0.01f)
         {
             healthzerotimer += Time.deltaTime;
-            if (healthzerotimer > 5f && !quitting)
+            if (healthzerotimer > 5f && !quitting && currentnoteindex <= (allnotevals.Count - 1))
             {
                 Debug.Log("GAME OVER!!!");
                 quitting = true;
@@ -1725,7 +1724,7 @@ public class GameController : MonoBehaviour
                 {
                     getScoreAverage();
                     grabNoteRefs(1); //increment by 1 ofc
-                    if (currentnoteindex > (allnotevals.Count - 1))
+                    if (currentnoteindex > (allnotevals.Count - 1) && !quitting)
                     {
                         finishSong();
                     }
@@ -1823,7 +1822,7 @@ public class GameController : MonoBehaviour
                     {
                         p3dc_r.doPuppetControl((mouseytemp * 2.0f));
                     }
-                    else if (puppetnum == 10)
+                    else if (puppetnum == 9 || puppetnum == 10)
                     {
                         p3dc_t.doPuppetControl((mouseytemp * 2.0f));
                     }
@@ -2021,7 +2020,7 @@ public class GameController : MonoBehaviour
         {
             p3dc_r.shaking = shake;
         }
-        else if (puppetnum == 10)
+        else if (puppetnum == 9 || puppetnum == 10)
         {
             p3dc_t.shaking = shake;
         }
@@ -2038,13 +2037,19 @@ public class GameController : MonoBehaviour
         if (menustate == 1)
         {
 
-            musictrack.Pause();
+            if (!freeplay)
+            {
+                musictrack.Pause();
+            }
             paused = true;
             pausecanvas.SetActive(true);
         }
         else if (menustate == 0)
         {
-            musictrack.Play();
+            if (!freeplay)
+            {
+                musictrack.Play();
+            }
             paused = false;
             pausecanvas.SetActive(false);
         }

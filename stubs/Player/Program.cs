@@ -24,7 +24,7 @@ public static class Player
         ("charselect", new[] { ("CharSelectController", typeof(CharSelectController)) }, new[] { "CharSelectController.allclips=5" }),
         ("levelselect", new[] { ("LOADER", typeof(LevelSelectController)), ("Songselect_Sort", typeof(Songselect_Sort)) }, new string[0]),
         ("loader", new (string, Type)[0], new string[0]),
-        ("gameplay", new[] { ("GameController", type("GameController")) }, new[] { "GameController.alltracks=tracks" }),
+        ("gameplay", new[] { ("GameController", type("GameController")) }, new[] { "GameController.alltracks=tracks", "GameController.controllermode=false" }),
         ("points", new[] { ("PointSceneController", typeof(PointSceneController)) }, new string[0]),
         ("finallevel_fail", new[] { ("ClosingCreditsController", type("ClosingCreditsController")) }, new string[0]),
         ("cards", new[] { ("CardSceneController", type("CardSceneController")) }, new[] { "ChestOpening.unlock_location=cards" }),
@@ -188,6 +188,8 @@ public static class Player
                 var spec = words[1].Substring(0, dot);
                 var t = type(spec.Split('#')[0]) ?? throw new ArgumentException("no type " + spec);
                 var args = words.Skip(2).ToArray();
+                var fi = args.Length == 0 ? t.GetField(words[1].Substring(dot + 1), BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic) : null;
+                if (fi != null) { Console.WriteLine("returned: " + fi.GetValue(fi.IsStatic ? null : target(spec).target)); break; }
                 var m = t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
                     .FirstOrDefault(x => x.Name == words[1].Substring(dot + 1) && x.GetParameters().Length == args.Length)
                     ?? throw new ArgumentException("no method " + words[1] + " taking " + args.Length + " arguments");
