@@ -232,7 +232,7 @@ public class HomeController : MonoBehaviour
         //and set the dropdowns
         for (int i = 0; i < GlobalVariables.all_res_w.Length; i++)
         {
-            if (GlobalVariables.all_res_w[i] == GlobalVariables.localsettings.res_w)
+            if (GlobalVariables.all_res_w[i] == GlobalVariables.localsettings.res_w && GlobalVariables.all_res_h[i] == GlobalVariables.localsettings.res_h)
             {
                 Debug.Log("found a matching res! index: " + i);
                 set_drp_resolution.value = i;

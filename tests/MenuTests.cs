@@ -211,14 +211,16 @@ public class MenuTests
     public void latency_taps_and_buttons_set_the_saved_latency()
     {
         using var g = new Game();
-        var output = home(g, "call HomeController.btnclick7", "wait 1", "call HomeController.openLatencyPanel", "wait 0.95", "key A", "show",
+        var output = home(g, "call HomeController.btnclick7", "wait 1", "call HomeController.openLatencyPanel", "wait 0.95", "key A", "show", "wait 0.833", "key A", "call LatencyController.avg_latency",
             "call LatencyController.clickPlus", "call LatencyController.clickPlus", "call LatencyController.clickMinus", "show",
             "call LatencyController.clickReset", "call LatencyController.clickBeatButton", "call LatencyController.clickConfirm", "wait 0.5", "show",
             "call HomeController.hideSettings", "wait 1");
-        Assert.Contains("avg_latency_text: -90ms", output);
-        Assert.Contains("avg_latency_text: -89ms", output);
-        Assert.Contains("cur_latency: timing adjust: -90ms", output);
-        Assert.Equal(-90, g.settings().latencyadjust);
+        // taps 360 ms early: the latency is the mean of the last value and the new tap
+        Assert.Contains("avg_latency_text: -180ms", output);
+        Assert.Contains("returned: -270", output);
+        Assert.Contains("avg_latency_text: -269ms", output);
+        Assert.Contains("cur_latency: timing adjust: -180ms", output);
+        Assert.Equal(-180, g.settings().latencyadjust);
     }
 
     [Fact]

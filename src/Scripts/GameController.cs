@@ -1347,6 +1347,7 @@ public class GameController : MonoBehaviour
         {
             Debug.Log("found level");
             BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new SaveFileBinder(typeof(SavedLevel), typeof(List<float[]>), typeof(List<string>));
             FileStream file = File.Open(finalstr, FileMode.Open);
             SavedLevel sl = (SavedLevel)bf.Deserialize(file);
             file.Close();

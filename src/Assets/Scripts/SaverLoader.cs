@@ -27,10 +27,10 @@ public class SaverLoader : MonoBehaviour
         {
             Debug.Log(" --- FILE FOUND: " + saveLocation());
             BinaryFormatter bin = new BinaryFormatter();
-            FileStream file = File.Open(saveLocation(), FileMode.Open);
-            SavedCardCollection thesave = (SavedCardCollection)bin.Deserialize(file);
-            file.Close();
-            file = null;
+            bin.Binder = new SaveFileBinder(typeof(SavedCardCollection));
+            SavedCardCollection thesave;
+            using (FileStream file = File.Open(saveLocation(), FileMode.Open))
+                thesave = (SavedCardCollection)bin.Deserialize(file);
 
             GlobalVariables.localsave = thesave;
 
@@ -70,6 +70,7 @@ public class SaverLoader : MonoBehaviour
         {
             Debug.Log("found global data file");
             BinaryFormatter bin = new BinaryFormatter();
+            bin.Binder = new SaveFileBinder(typeof(SongData), typeof(SongDataPlaytest));
             FileStream file = File.Open(srch, FileMode.Open);
             
             if (!GlobalVariables.playtest_mode)
@@ -112,10 +113,10 @@ public class SaverLoader : MonoBehaviour
         {
             Debug.Log("FILE FOUND: " + saveLocation());
             BinaryFormatter bin = new BinaryFormatter();
-            FileStream file = File.Open(saveLocation(), FileMode.Open);
-            SavedCardCollection thesave = (SavedCardCollection)bin.Deserialize(file);
-            file.Close();
-            file = null;
+            bin.Binder = new SaveFileBinder(typeof(SavedCardCollection));
+            SavedCardCollection thesave;
+            using (FileStream file = File.Open(saveLocation(), FileMode.Open))
+                thesave = (SavedCardCollection)bin.Deserialize(file);
 
             return thesave;
 
@@ -135,8 +136,10 @@ public class SaverLoader : MonoBehaviour
         {
             Debug.Log("settings FOUND, LOADING: " + Application.persistentDataPath + "/" + settings_filename + ".dat");
             BinaryFormatter bin = new BinaryFormatter();
-            FileStream file = File.Open(Application.persistentDataPath + "/" + settings_filename + ".dat", FileMode.Open);
-            SavedSettings thesettings = (SavedSettings)bin.Deserialize(file);
+            bin.Binder = new SaveFileBinder(typeof(SavedSettings));
+            SavedSettings thesettings;
+            using (FileStream file = File.Open(Application.persistentDataPath + "/" + settings_filename + ".dat", FileMode.Open))
+                thesettings = (SavedSettings)bin.Deserialize(file);
 
             checkResolutions();
 
@@ -172,9 +175,6 @@ public class SaverLoader : MonoBehaviour
             GlobalVariables.bab_pref_loaded = thesettings.baboonpref;
             GlobalVariables.bab_qty_loaded = thesettings.baboonqty;
             GlobalVariables.mousecontrolmode = thesettings.mousecontrolmode;
-
-            file.Close();
-            file = null;
 
             if (apply)
             {
@@ -364,6 +364,7 @@ public class SaverLoader : MonoBehaviour
         if (!found)
         {
             Debug.Log("ERROR: For some reason, could not find an entry in data_trackscores matching " + songtag);
+            return;
         }
         List<int> oldscores = new List<int>();
         Debug.Log("OLD SCORES:");
@@ -434,6 +435,9 @@ public class SaverLoader : MonoBehaviour
         Resolution[] resmaybe = Screen.resolutions;
         foreach(Resolution r in resmaybe)
         {
+            bool listed = false;
+            for (int j = 0; j < GlobalVariables.available_res_w.Count; j++)
+                listed |= GlobalVariables.available_res_w[j] == r.width && GlobalVariables.available_res_h[j] == r.height;
             for (int i = 0; i < GlobalVariables.all_res_w.Length; i++)
             {
                 if (GlobalVariables.all_res_w[i] == r.width && GlobalVariables.all_res_h[i] == r.height)
