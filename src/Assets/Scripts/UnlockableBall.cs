@@ -21,6 +21,8 @@ public class UnlockableBall : MonoBehaviour {
 	}
 
 	public void unShrinkBall(){
+		LeanTween.cancel (ballsprite);
+		LeanTween.cancel (ballsprite2);
 		ballsprite.transform.localScale = new Vector3 (1f, 1f, 1f);
 		ballsprite2.transform.localScale = new Vector3 (0.75f, 0.75f, 1f);
 		var emission = ps.emission;

@@ -1139,7 +1139,7 @@ public class CharSelectController : MonoBehaviour
                     saveCharacterChoice(c + 6);
                 }
                 if (charnum == 0 || charnum == 1) {
-                    playSFX(0);
+                    sfx_charnames.Play();
                 }
                 
                 playSFX(0);

@@ -782,9 +782,9 @@ public class TootVesselSceneScript : MonoBehaviour
             bpc.makeBaboonFace("BabFaceSkeptical");
         } else if (diagindex == 6000)
         {
-            dtxt("Amazing! All is silent...", 6001);
+            dtxt("Amazing! All is silent...", 6003);
             bpc.makeBaboonFace("BabFaceEyesOpen");
-        } else if (diagindex == 6000)
+        } else if (diagindex == 6003)
         {
             dtxt("The Turdvessel has been fully awakened... Finally I may rest once again!", 6001);
             bpc.makeBaboonFace("BabFaceEyesOpen");

@@ -464,6 +464,7 @@ public class PointSceneController : MonoBehaviour
         {
             Debug.Log("CLICKED RETRY");
             clickedleave = true;
+            screenfade.transform.localScale = new Vector3(0.0001f, 2.25f, 1f);
             screenfade.gameObject.SetActive(true);
             LeanTween.scaleX(screenfade, 1.2f, 0.5f).setEaseInQuad();
              sfx[9].Play();
