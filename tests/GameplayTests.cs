@@ -32,6 +32,8 @@ public class GameplayTests
 
     static int count(string output, string text) => output.Split(text).Length - 1;
 
+    static string[] keys(string key, int n) => Enumerable.Repeat("key " + key, n).ToArray();
+
     [Fact]
     public void level_editor_places_notes_lyrics_and_events_and_saves_and_loads_them()
     {
@@ -71,13 +73,34 @@ public class GameplayTests
         Assert.Contains("found level", loaded);
         Assert.Contains("lyricsholder/singlelyric(Clone)/1: hi", loaded);
         Assert.Contains("lyricsholder/singlebg(Clone)/0: 5", loaded);
+
+        // a note at beat 2, one placed before it and deleted, the first copied to beat 1, the spacing widened; each play starts on the right note
+        var again = g.run(new[] { "scene gameplay GameController.leveleditor=true" }.Concat(keys("RightArrow", 8))
+            .Concat(new[] { "key N", "key RightArrow", "key N" }).Concat(keys("LeftArrow", 5))
+            .Concat(new[] { "key N", "key RightArrow", "key N", "key X", "key Return", "key Return", "wait 0.3" }).Concat(keys("RightArrow", 4))
+            .Concat(new[] { "key H", "key J" }).Concat(keys("LeftArrow", 4))
+            .Concat(new[] { "key K", "wait 0.3", "hold LeftShift", "key RightArrow", "release LeftShift", "wait 0.3", "key Return", "key Return",
+                "set GameController.levelnamefield second", "press GameController.ui_savebtn",
+                // warmup loaded and its lyric deleted, warmup loaded again, then the second level over it
+                "scene gameplay GameController.leveleditor=true", "set GameController.levelnamefield warmup", "press GameController.ui_loadbtn",
+                "key RightArrow", "key RightArrow", "key Z", "press GameController.ui_loadbtn",
+                "set GameController.levelnamefield second", "press GameController.ui_loadbtn", "wait 0.3", "show", "key Return", "key Return" }).ToArray());
+        Assert.DoesNotContain("Exception", again);
+        Assert.Contains("editor starts on note: 0\nSTART 480\n", again);
+        Assert.Contains("0,500\n0,250\neditor starts on note: 0\nSTART 250\n", again);
+        using (var f = File.OpenRead(g.file("second.tmb"))) level = (SavedLevel)new BinaryFormatter().Deserialize(f);
+        Assert.Equal(new[] { 1f, 2f }, level.savedleveldata.Select(n => n[0]));
+        Assert.Contains("[!] Found a lyric to delete at 0.5", again);
+        Assert.DoesNotContain("singlelyric", again);
+        Assert.DoesNotContain("singlebg", again);
+        Assert.Contains("125,500\n125,250\neditor starts on note: 0\nSTART 250\n", again);
     }
 
     [Fact]
     public void blowing_on_the_notes_scores_them_and_hands_the_results_to_points()
     {
         using var g = withSave();
-        // the trigger is held from just before the music starts: the breath runs out between notes
+        // the trigger is held from just before the music starts: the breath runs out between notes and comes back before the last one
         var output = g.run(play(chart("warmup"), "scene gameplay GameController.controllermode=true", "show", "wait 2.9", "axis GamepadRT 1", "wait 4", "show", "wait 7.7", "show",
             "call ChampGUIController.healthcounter", "wait 6", "show"));
         var gameplay = before(output, "points");
@@ -88,7 +111,7 @@ public class GameplayTests
         Assert.Contains("popuptext: PERFECT!", gameplay);
         Assert.Contains("multtext: 5x", gameplay);
         Assert.Contains("WAH!", gameplay);
-        Assert.Contains("OUT OF BREATH", gameplay);
+        Assert.Matches(@"OUT OF BREATH\n((?!closest index).*\n)*breath back\n", gameplay);
         Assert.Contains("textt: COMPLETE", gameplay);
         Assert.Contains("returned: 7", gameplay); // every good note lights a segment of the CHAMP meter
         // points reads the hand-over: every note, the total and a perfect play's share (S)
@@ -110,6 +133,12 @@ public class GameplayTests
         Assert.Contains("textt: FAILURE", gameplay);
         Assert.Contains("returned: 0", gameplay); // three missed notes leave the CHAMP meter unlit
         Assert.DoesNotContain("scene: points", output);
+
+        // a single note seven beats (10.5 s) long is scored
+        var held = g.run(play(new[] { "scene gameplay GameController.leveleditor=true", "key N" }.Concat(keys("RightArrow", 28))
+            .Concat(new[] { "key N", "set GameController.levelnamefield warmup", "press GameController.ui_savebtn" }).ToList(), "scene gameplay", "wait 15"));
+        Assert.DoesNotContain("Exception", held);
+        Assert.Contains("0 / 0 / -18.75", held);
     }
 
     [Fact]

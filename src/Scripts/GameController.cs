@@ -532,6 +532,11 @@ public class GameController : MonoBehaviour
 
     private void buildAllLyrics()
     {
+        foreach (GameObject lyric in alllyrics)
+        {
+            Destroy(lyric);
+        }
+        alllyrics.Clear();
         for (int i = 0; i < lyricdata_pos.Count; i++)
         {
             enterLyric(lyricdata_pos[i][0], lyricdata_pos[i][1], lyricdata_txt[i], false);
@@ -540,6 +545,12 @@ public class GameController : MonoBehaviour
 
     private void buildNotes()
     {
+        foreach (GameObject note in allnotes)
+        {
+            Destroy(note);
+        }
+        allnotes.Clear();
+        allnotevals.Clear();
         for (int i = 0; i < leveldata.Count; i++)
         {
             float[] prevleveldata = { 9999f, 9999f, 9999f, 9999f, 9999f };
@@ -634,6 +645,7 @@ public class GameController : MonoBehaviour
 
     private void repositionNotes()
     {
+        allnotevals.Clear();
         for (int i = 0; i < leveldata.Count; i++)
         {
             float[] cnotedata = leveldata[i];
@@ -994,6 +1006,7 @@ public class GameController : MonoBehaviour
                 leveldata.RemoveAt(i);
                 Destroy(allnotes[i]);
                 allnotes.RemoveAt(i);
+                allnotevals.RemoveAt(i);
                 return;
             }
         }
@@ -1041,6 +1054,10 @@ public class GameController : MonoBehaviour
 
     private void buildAllBGNodes()
     {
+        foreach (GameObject bgobj in bgobjs)
+        {
+            Destroy(bgobj);
+        }
         bgobjs.Clear();
         for (int i = 0; i < bgdata.Count; i++)
         {
@@ -1091,9 +1108,9 @@ public class GameController : MonoBehaviour
         incTextShadow.text = word;
         
         lyricr.anchoredPosition3D = new Vector3(xpos * defaultnotelength, 0f, 0);
+        alllyrics.Add(newlyric);
         if (addtoarray)
         {
-            alllyrics.Add(newlyric);
             float[] lyricpos = new float[2] { xpos, ypos };
             lyricdata_pos.Add(lyricpos);
             lyricdata_txt.Add(word);
@@ -1147,8 +1164,9 @@ public class GameController : MonoBehaviour
                 }
 
                 //********create note treated as a POST35 dot***********//
+                int noteindex = leveldata.IndexOf(fnoteval);
                 GameObject newobj = Instantiate(singlenote, new Vector3(0, 0, 0), Quaternion.identity, noteholder.transform);
-                allnotes.Add(newobj);
+                allnotes.Insert(noteindex, newobj);
                 RectTransform newr = newobj.GetComponent<RectTransform>();
                 GameObject line = newobj.transform.GetChild(1).gameObject;
                 RectTransform liner = line.GetComponent<RectTransform>();
@@ -1163,7 +1181,7 @@ public class GameController : MonoBehaviour
                     fnoteval[2],
                     fnoteval[3],
                     fnoteval[4]};
-                allnotevals.Add(tempevals);
+                allnotevals.Insert(noteindex, tempevals);
 
                 float tempPSX = (float)defaultnotelength * fnoteval[1];
                 float tempPSY = fnoteval[3];
@@ -1189,11 +1207,20 @@ public class GameController : MonoBehaviour
     private void pasteNote(float[] notevals)
     {
         float[] fnoteval = notevals;
-        leveldata.Add(fnoteval);
+        int noteindex = leveldata.Count;
+        for (int i = 0; i < leveldata.Count; i++)
+        {
+            if (leveldata[i][0] > fnoteval[0])
+            {
+                noteindex = i;
+                break;
+            }
+        }
+        leveldata.Insert(noteindex, fnoteval);
 
         //********create note treated as a POST35 dot***********//
         GameObject newobj = Instantiate(singlenote, new Vector3(0, 0, 0), Quaternion.identity, noteholder.transform);
-        allnotes.Add(newobj);
+        allnotes.Insert(noteindex, newobj);
         RectTransform newr = newobj.GetComponent<RectTransform>();
         GameObject line = newobj.transform.GetChild(1).gameObject;
         RectTransform liner = line.GetComponent<RectTransform>();
@@ -1208,7 +1235,7 @@ public class GameController : MonoBehaviour
                     fnoteval[2],
                     fnoteval[3],
                     fnoteval[4]};
-        allnotevals.Add(tempevals);
+        allnotevals.Insert(noteindex, tempevals);
 
         float tempPSX = (float)defaultnotelength * fnoteval[1];
         float tempPSY = fnoteval[3];
@@ -1745,6 +1772,10 @@ public class GameController : MonoBehaviour
                 {
                     scorepercent = 0;
                 }
+                if (scoresampleindex == scoresamples.Length)
+                {
+                    Array.Resize(ref scoresamples, scoresamples.Length * 2);
+                }
                 scoresamples[scoresampleindex] = scorepercent;
                 scoresampleindex++;
             }
@@ -1872,7 +1903,7 @@ public class GameController : MonoBehaviour
         else if (controllermode)
         {
             float rTrigger = Input.GetAxis("GamepadRT");
-            if (rTrigger > .5f && !noteplaying)
+            if (rTrigger > .5f && !noteplaying && !outofbreath)
             {
                 noteplaying = true;
 
