@@ -94,6 +94,11 @@ public class GameplayTests
         Assert.DoesNotContain("singlelyric", again);
         Assert.DoesNotContain("singlebg", again);
         Assert.Contains("125,500\n125,250\neditor starts on note: 0\nSTART 250\n", again);
+
+        // a file that is not a level is refused before anything in it is built
+        File.Copy(g.file("tchamp_settingsv100.dat"), g.file("settings.tmb"));
+        var refused = g.run("scene gameplay GameController.leveleditor=true", "set GameController.levelnamefield settings", "press GameController.ui_loadbtn");
+        Assert.Contains("Exception: SerializationException: unexpected type in file: SavedSettings", refused);
     }
 
     [Fact]
