@@ -440,7 +440,7 @@ public class SaverLoader : MonoBehaviour
                 listed |= GlobalVariables.available_res_w[j] == r.width && GlobalVariables.available_res_h[j] == r.height;
             for (int i = 0; i < GlobalVariables.all_res_w.Length; i++)
             {
-                if (GlobalVariables.all_res_w[i] == r.width && GlobalVariables.all_res_h[i] == r.height)
+                if (!listed && GlobalVariables.all_res_w[i] == r.width && GlobalVariables.all_res_h[i] == r.height)
                 {
                     GlobalVariables.available_res_w.Add(GlobalVariables.all_res_w[i]);
                     GlobalVariables.available_res_h.Add(GlobalVariables.all_res_h[i]);
