@@ -40,11 +40,11 @@ public class SaveSlotController : MonoBehaviour
 		LeanTween.moveLocal(this.dots, new Vector3(-1266f, 564f, 0f), 1f).setLoopClamp();
 		LeanTween.rotateAround(this.tri1, new Vector3(0f, 0f, 1f), 360f, 40f).setLoopClamp();
 		LeanTween.rotateZ(this.tri2, 35f, 5f).setEaseInOutQuad().setLoopPingPong();
-		GameObject gameObject = this.bgwaves.transform.GetChild(0).gameObject;
-		GameObject gameObject2 = this.bgwaves.transform.GetChild(1).gameObject;
-		LeanTween.moveLocal(gameObject, new Vector3(-133f, -28f, 0f), 2f).setLoopClamp();
-		LeanTween.moveLocal(gameObject2, new Vector3(-68f, -28f, 0f), 0.65f).setLoopClamp();
-		gameObject2 = null;
+		GameObject wave1 = this.bgwaves.transform.GetChild(0).gameObject;
+		GameObject wave2 = this.bgwaves.transform.GetChild(1).gameObject;
+		LeanTween.moveLocal(wave1, new Vector3(-133f, -28f, 0f), 2f).setLoopClamp();
+		LeanTween.moveLocal(wave2, new Vector3(-68f, -28f, 0f), 0.65f).setLoopClamp();
+		wave2 = null;
 		LeanTween.moveLocal(this.titletext, new Vector3(-914f, -9f, 0f), 8f).setLoopClamp();
 		LeanTween.alphaCanvas(this.fadepanel, 0f, 0.35f).setDelay(0.15f).setEaseOutQuart();
 		SaverLoader.loadLevelData();
@@ -84,29 +84,29 @@ public class SaveSlotController : MonoBehaviour
 					this.allPreChampStickerGroups[i].SetActive(false);
 					this.allChampStickerGroups[i].SetActive(true);
 				}
-				Text component = this.allTextData[i].transform.GetChild(0).GetComponent<Text>();
-				Text component2 = this.allTextData[i].transform.GetChild(1).GetComponent<Text>();
-				Text component3 = this.allTextData[i].transform.GetChild(2).GetComponent<Text>();
-				Text component4 = this.allTextData[i].transform.GetChild(3).GetComponent<Text>();
-				Text component5 = this.allTextData[i].transform.GetChild(4).GetComponent<Text>();
-				component.text = this.allsaves[i].tracks_played.ToString();
-				component2.text = this.allsaves[i].currency_toots.ToString();
-				component3.text = this.allsaves[i].currency_turds.ToString();
-				int num = 0;
+				Text playedtxt = this.allTextData[i].transform.GetChild(0).GetComponent<Text>();
+				Text tootstxt = this.allTextData[i].transform.GetChild(1).GetComponent<Text>();
+				Text turdstxt = this.allTextData[i].transform.GetChild(2).GetComponent<Text>();
+				Text cardstxt = this.allTextData[i].transform.GetChild(3).GetComponent<Text>();
+				Text progresstxt = this.allTextData[i].transform.GetChild(4).GetComponent<Text>();
+				playedtxt.text = this.allsaves[i].tracks_played.ToString();
+				tootstxt.text = this.allsaves[i].currency_toots.ToString();
+				turdstxt.text = this.allsaves[i].currency_turds.ToString();
+				int cardsowned = 0;
 				for (int j = 0; j < 50; j++)
 				{
 					if (this.allsaves[i].cardcollectionstatus[j] > 0 || this.allsaves[i].cardcollectionstatus[j] == -1)
 					{
-						num++;
+						cardsowned++;
 					}
 				}
-				component4.text = num.ToString() + " / 50";
-				int num2 = this.allsaves[i].progression_demon_sets + this.allsaves[i].progression_treble_awakenings + this.allsaves[i].progression_bass_awakenings;
-				component5.text = num2.ToString();
-				component = null;
-				component2 = null;
-				component4 = null;
-				component5 = null;
+				cardstxt.text = cardsowned.ToString() + " / 50";
+				int progress = this.allsaves[i].progression_demon_sets + this.allsaves[i].progression_treble_awakenings + this.allsaves[i].progression_bass_awakenings;
+				progresstxt.text = progress.ToString();
+				playedtxt = null;
+				tootstxt = null;
+				cardstxt = null;
+				progresstxt = null;
 			}
 		}
 	}
@@ -237,9 +237,9 @@ public class SaveSlotController : MonoBehaviour
 		{
 			if (i != buttonindex)
 			{
-				GameObject gameObject = this.saveboxes[i];
-				LeanTween.scaleY(gameObject, 0.001f, 0.2f).setEaseInQuad().setDelay(i * 0.06f);
-				LeanTween.scaleX(gameObject, 0.001f, 0.2f).setEaseInQuad().setDelay(i * 0.06f + 0.15f);
+				GameObject savebox = this.saveboxes[i];
+				LeanTween.scaleY(savebox, 0.001f, 0.2f).setEaseInQuad().setDelay(i * 0.06f);
+				LeanTween.scaleX(savebox, 0.001f, 0.2f).setEaseInQuad().setDelay(i * 0.06f + 0.15f);
 			}
 		}
 		LeanTween.rotateAround(this.saveboxes[buttonindex], new Vector3(0f, 0f, 1f), 360f, 0.35f).setEaseOutQuart();
@@ -282,51 +282,51 @@ public class SaveSlotController : MonoBehaviour
 	private void checkScores()
 	{
 		Debug.Log("checking scores...");
-		int num = 0;
-		List<string> list = new List<string>();
+		int lastindex = 0;
+		List<string> newtracks = new List<string>();
 		for (int i = 0; i < GlobalVariables.localsave.data_trackscores.Length; i++)
 		{
 			Debug.Log(i.ToString() + ":" + GlobalVariables.localsave.data_trackscores[i][0]);
 			if (GlobalVariables.localsave.data_trackscores[i][0] == "" || GlobalVariables.localsave.data_trackscores[i][0] == null)
 			{
 				Debug.Log("LAST INDEX IS " + i);
-				num = i;
+				lastindex = i;
 				break;
 			}
 		}
 		for (int j = 0; j < GlobalVariables.data_trackrefs.Length; j++)
 		{
-			string str = GlobalVariables.data_trackrefs[j];
-			bool flag = false;
+			string trackref = GlobalVariables.data_trackrefs[j];
+			bool found = false;
 			for (int k = 0; k < GlobalVariables.localsave.data_trackscores.Length; k++)
 			{
-				if (GlobalVariables.localsave.data_trackscores[k][0] == str)
+				if (GlobalVariables.localsave.data_trackscores[k][0] == trackref)
 				{
-					Debug.Log("Track " + str + " found in slot " + k);
-					flag = true;
+					Debug.Log("Track " + trackref + " found in slot " + k);
+					found = true;
 					break;
 				}
 			}
-			if (!flag)
+			if (!found)
 			{
-				Debug.Log("Track " + str + " was NOT found. Adding to list...");
-				list.Add(str);
+				Debug.Log("Track " + trackref + " was NOT found. Adding to list...");
+				newtracks.Add(trackref);
 			}
 		}
-		Debug.Log("All done! Tracks to add: " + list.Count);
-		if (list.Count > 0)
+		Debug.Log("All done! Tracks to add: " + newtracks.Count);
+		if (newtracks.Count > 0)
 		{
 			Debug.Log("Let's add entries for the new tracks...");
-			List<string[]> list2 = new List<string[]>();
+			List<string[]> trackscores = new List<string[]>();
 			for (int l = 0; l < 100; l++)
 			{
-				list2.Add(GlobalVariables.localsave.data_trackscores[l]);
+				trackscores.Add(GlobalVariables.localsave.data_trackscores[l]);
 			}
-			for (int m = 0; m < list.Count; m++)
+			for (int m = 0; m < newtracks.Count; m++)
 			{
-				string[] item = new string[]
+				string[] newentry = new string[]
 				{
-					list[m],
+					newtracks[m],
 					"-",
 					"0",
 					"0",
@@ -334,18 +334,10 @@ public class SaveSlotController : MonoBehaviour
 					"0",
 					"0"
 				};
-				Debug.Log(string.Concat(new object[]
-				{
-					"Inserting ",
-					list[m],
-					"at index ",
-					num,
-					"..."
-				}));
-				list2.Insert(num, item);
+				Debug.Log("Inserting " + newtracks[m] + "at index " + lastindex + "...");
+				trackscores.Insert(lastindex, newentry);
 			}
-			string[][] data_trackscores = list2.ToArray();
-			GlobalVariables.localsave.data_trackscores = data_trackscores;
+			GlobalVariables.localsave.data_trackscores = trackscores.ToArray();
 			SaverLoader.updateSavedGame();
 		}
 	}
@@ -362,17 +354,17 @@ public class SaveSlotController : MonoBehaviour
 			this.sfx(0);
 			for (int i = 0; i < 3; i++)
 			{
-				GameObject gameObject = this.saveboxes[i];
-				LeanTween.cancel(gameObject);
+				GameObject savebox = this.saveboxes[i];
+				LeanTween.cancel(savebox);
 				if (i == buttonindex)
 				{
-					LeanTween.scale(gameObject, new Vector3(1f, 1f, 1f), 0.1f).setEaseOutQuart();
+					LeanTween.scale(savebox, new Vector3(1f, 1f, 1f), 0.1f).setEaseOutQuart();
 				}
 				else
 				{
-					LeanTween.scale(gameObject, new Vector3(0.95f, 0.95f, 1f), 0.1f).setEaseOutQuart();
+					LeanTween.scale(savebox, new Vector3(0.95f, 0.95f, 1f), 0.1f).setEaseOutQuart();
 				}
-				gameObject = null;
+				savebox = null;
 			}
 		}
 	}
