@@ -23,7 +23,7 @@ public class RainbowEffect : MonoBehaviour
 		LeanTween.moveLocalY(this.rainbowbottom, -1f, 0.25f).setEaseInOutQuint();
 		LeanTween.moveLocalY(this.rainbowtop, 1f, 0.25f).setEaseInOutQuint();
 		LeanTween.moveLocalX(this.rainbowleft, -2f, 0.25f).setEaseInOutQuint();
-		LeanTween.moveLocalX(this.rainbowright, 2f, 0.25f).setEaseInOutQuint().setOnComplete(new Action(this.killAnimation));
+		LeanTween.moveLocalX(this.rainbowright, 2f, 0.25f).setEaseInOutQuint().setOnComplete(this.killAnimation);
 	}
 
 	private void killAnimation()

@@ -28,13 +28,13 @@ public class PentagramEffect : MonoBehaviour {
 		spinbg.SetActive(false);
 		ParticleSystem.EmissionModule em1 = p1.emission;
 		ParticleSystem.EmissionModule em2 = p2.emission;
-		em1.rateOverTime = (ParticleSystem.MinMaxCurve)(0f);
-		em2.rateOverTime = (ParticleSystem.MinMaxCurve)(0f);
+		em1.rateOverTime = 0f;
+		em2.rateOverTime = 0f;
 		demonbody1.SetActive(false);
 		demonbody2.SetActive(false);
 		chest.SetActive(false);
 		ParticleSystem.EmissionModule em3 = ppuff.emission;
-		em3.rateOverTime = (ParticleSystem.MinMaxCurve)(0f);
+		em3.rateOverTime = 0f;
 		ball.transform.localPosition = new Vector3(0f,200f,0f);
 		pentagramburst.color = new Color(1f,1f,1f,0f);
 		pentagram.SetActive(false);
@@ -82,8 +82,8 @@ public class PentagramEffect : MonoBehaviour {
 			pshape.color = new Color(1f,0.5f,0.5f, val*0.01f);
 			ParticleSystem.EmissionModule em1 = p1.emission;
 			ParticleSystem.EmissionModule em2 = p2.emission;
-			em1.rateOverTime = (ParticleSystem.MinMaxCurve)(val*0.2f);
-			em2.rateOverTime = (ParticleSystem.MinMaxCurve)(val*0.25f);
+			em1.rateOverTime = val*0.2f;
+			em2.rateOverTime = val*0.25f;
 		} );
 	}
 
@@ -101,11 +101,11 @@ public class PentagramEffect : MonoBehaviour {
 		pglow.color = new Color(0f, 0f, 0f, 0f);
 		ParticleSystem.EmissionModule em1 = p1.emission;
 		ParticleSystem.EmissionModule em2 = p2.emission;
-		em1.rateOverTime = (ParticleSystem.MinMaxCurve)(0f);
-		em2.rateOverTime = (ParticleSystem.MinMaxCurve)(0f);
+		em1.rateOverTime = 0f;
+		em2.rateOverTime = 0f;
 		ppuff.transform.localPosition = new Vector3(0f,0f,0f);
 		ParticleSystem.EmissionModule em3 = ppuff.emission;
-		em3.rateOverTime = (ParticleSystem.MinMaxCurve)(2000f);
+		em3.rateOverTime = 2000f;
 		ppuff.Play();
 		Invoke("stopPuff", 0.15f);
 		ubc.unShrinkBall();
@@ -124,7 +124,7 @@ public class PentagramEffect : MonoBehaviour {
 		ubc.shrinkBall();
 		ppuff.transform.localPosition = new Vector3(0f,4f,0f);
 		ParticleSystem.EmissionModule em3 = ppuff.emission;
-		em3.rateOverTime = (ParticleSystem.MinMaxCurve)(2000f);
+		em3.rateOverTime = 2000f;
 		ppuff.Play();
 		Invoke("stopPuff", 0.15f);
 		chest.SetActive(true);
@@ -157,7 +157,7 @@ public class PentagramEffect : MonoBehaviour {
 
 	void stopPuff () {
 		ParticleSystem.EmissionModule em3 = ppuff.emission;
-		em3.rateOverTime = (ParticleSystem.MinMaxCurve)(0f);
+		em3.rateOverTime = 0f;
 	}
 
 	void Update () {
