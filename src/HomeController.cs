@@ -604,14 +604,14 @@ public class HomeController : MonoBehaviour
 
     private void setBufferValues()
     {
-        set_sld_buffer.value = (float)(GlobalVariables.localsettings.aud_buffersize / 64 - 1);
+        set_sld_buffer.value = GlobalVariables.localsettings.aud_buffersize / 64 - 1;
         setBufferLabel(false);
     }
 
     public void applyBufferValues()
     {
-        Debug.Log("SETTING BUFFER TO " + (set_sld_buffer.value * (float)64 + 64));
-        GlobalVariables.localsettings.aud_buffersize = (int)(set_sld_buffer.value * (float)64 + 64);
+        Debug.Log("SETTING BUFFER TO " + (set_sld_buffer.value * 64 + 64));
+        GlobalVariables.localsettings.aud_buffersize = (int)(set_sld_buffer.value * 64 + 64);
         SaverLoader.setAudioBuffer(GlobalVariables.localsettings.aud_buffersize);
 
         musobj.Stop();

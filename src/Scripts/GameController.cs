@@ -611,7 +611,7 @@ public class GameController : MonoBehaviour
             };
             allnotevals.Add(tempevals);
 
-            float tempPSX = (float)defaultnotelength * celeveldata[1];
+            float tempPSX = defaultnotelength * celeveldata[1];
             float tempPSY = celeveldata[3];
             foreach (LineRenderer lr in allpsresized)
             {
@@ -665,7 +665,7 @@ public class GameController : MonoBehaviour
             allnotevals.Add(tempevals);
 
             LineRenderer[] allpsresized = cnote.GetComponentsInChildren<LineRenderer>();
-            float tempPSX = (float)defaultnotelength * cnotedata[1];
+            float tempPSX = defaultnotelength * cnotedata[1];
             float tempPSY = cnotedata[3];
             foreach (LineRenderer lr in allpsresized)
             {
@@ -1183,7 +1183,7 @@ public class GameController : MonoBehaviour
                     fnoteval[4]};
                 allnotevals.Insert(noteindex, tempevals);
 
-                float tempPSX = (float)defaultnotelength * fnoteval[1];
+                float tempPSX = defaultnotelength * fnoteval[1];
                 float tempPSY = fnoteval[3];
                 foreach (LineRenderer lr in allpsresized)
                 {
@@ -1237,7 +1237,7 @@ public class GameController : MonoBehaviour
                     fnoteval[4]};
         allnotevals.Insert(noteindex, tempevals);
 
-        float tempPSX = (float)defaultnotelength * fnoteval[1];
+        float tempPSX = defaultnotelength * fnoteval[1];
         float tempPSY = fnoteval[3];
         foreach (LineRenderer lr in allpsresized)
         {

@@ -704,8 +704,8 @@ public class CardSceneController : MonoBehaviour
                     largecard.transform.localScale = new Vector3(1.03f + (secretknocks * 0.01f), 1.03f + (secretknocks * 0.01f), 0.01f);
                 }
                 LeanTween.scale(largecard, new Vector3(1f, 1f, 1f), 0.25f).setEaseOutBounce();
-                float increment = (float)secretknocks;
-                secretsfx[0].volume = (float)(secretknocks + 3) * 0.04f;
+                float increment = secretknocks;
+                secretsfx[0].volume = (secretknocks + 3) * 0.04f;
                 secretsfx[0].pitch = 1f + (increment / 20);
                 secretsfx[0].Play();
                 secretknocks += 1;
@@ -1378,7 +1378,7 @@ public class CardSceneController : MonoBehaviour
         LeanTween.moveY(largecard, -15, 0.5f).setEaseInOutQuart();
         screenstate = 99; //cant click
         largecardcanvasobj.SetActive(false);
-        LeanTween.value((float)currency_turds, (float)(currency_turds - card_cost), 5f).setOnUpdate((float val) => { currency_turds = Mathf.FloorToInt(val); setTootsAndTurds(); });
+        LeanTween.value(currency_turds, currency_turds - card_cost, 5f).setOnUpdate((float val) => { currency_turds = Mathf.FloorToInt(val); setTootsAndTurds(); });
         var t1e = turdbuildparts1.emission;
         var t2e = turdbuildparts2.emission;
         var cce = cointp.emission;
@@ -1463,7 +1463,7 @@ public class CardSceneController : MonoBehaviour
         bagsfx[8].Play();
         var cce = coinp.emission;
         cce.rateOverTime = 10f;
-        LeanTween.value((float)currency_toots, (float)(currency_toots - pack_cost * multipurchase_chosenpacks), 1.5f).setOnUpdate((float val) => { currency_toots = Mathf.FloorToInt(val); setTootsAndTurds(); });
+        LeanTween.value(currency_toots, currency_toots - pack_cost * multipurchase_chosenpacks, 1.5f).setOnUpdate((float val) => { currency_toots = Mathf.FloorToInt(val); setTootsAndTurds(); });
         Invoke("stopcoinparts", 1.5f);
         fadeMus(1, false);
         beginSackPhase(false);
@@ -1582,6 +1582,6 @@ public class CardSceneController : MonoBehaviour
 
     void tweenTurdVal(int startval, int endval)
     {
-        LeanTween.value((float)startval, (float)endval, 0.75f).setEaseInOutQuad().setOnUpdate((float val) => { turdcounter.text = Mathf.Floor(val).ToString("n0") + " Turds"; });
+        LeanTween.value(startval, endval, 0.75f).setEaseInOutQuad().setOnUpdate((float val) => { turdcounter.text = Mathf.Floor(val).ToString("n0") + " Turds"; });
     }
 }

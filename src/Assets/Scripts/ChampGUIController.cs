@@ -36,8 +36,8 @@ public class ChampGUIController : MonoBehaviour
             LeanTween.cancel(champlvl[healthcounter]);
             LeanTween.scale(champlvl[healthcounter], new Vector3(1f, 1f, 1f), 0.2f).setEaseOutQuart();
 
-            letters[Mathf.FloorToInt((float)healthcounter * 0.5f)].transform.localScale = new Vector3(3f, 3f, 1f);
-            LeanTween.scale(letters[Mathf.FloorToInt((float)healthcounter * 0.5f)], new Vector3(1f, 1f, 1f), 0.15f).setEaseOutQuart();
+            letters[Mathf.FloorToInt(healthcounter * 0.5f)].transform.localScale = new Vector3(3f, 3f, 1f);
+            LeanTween.scale(letters[Mathf.FloorToInt(healthcounter * 0.5f)], new Vector3(1f, 1f, 1f), 0.15f).setEaseOutQuart();
 
 
             healthcounter += 1;
@@ -54,8 +54,8 @@ public class ChampGUIController : MonoBehaviour
             healthcounter -= 1;
             champlvl[healthcounter].SetActive(false);
 
-            letters[Mathf.FloorToInt((float)healthcounter * 0.5f)].transform.localScale = new Vector3(1f, 0.25f, 1f);
-            LeanTween.scale(letters[Mathf.FloorToInt((float)healthcounter * 0.5f)], new Vector3(1f, 1f, 1f), 0.15f).setEaseOutQuart();
+            letters[Mathf.FloorToInt(healthcounter * 0.5f)].transform.localScale = new Vector3(1f, 0.25f, 1f);
+            LeanTween.scale(letters[Mathf.FloorToInt(healthcounter * 0.5f)], new Vector3(1f, 1f, 1f), 0.15f).setEaseOutQuart();
         }
         else if (healthcounter > 0 && healthcounter == 10 && change == -1)
         {
@@ -118,7 +118,7 @@ public class ChampGUIController : MonoBehaviour
         {
             for(int i = 0; i < 5; i++)
             {
-                rainbowcounter[i] = 1f - ((float) i * 0.12f);
+                rainbowcounter[i] = 1f - (i * 0.12f);
             }
         }
         else if(!onoroff) {

@@ -86,7 +86,7 @@ public class LatchController : MonoBehaviour
                 }
             }
         } else if (GlobalVariables.localsettings.acc_unlockhatches ) {
-            num_s = ((int)(Mathf.Floor((float)GlobalVariables.localsave.tracks_played * 0.25f)));
+            num_s = ((int)(Mathf.Floor(GlobalVariables.localsave.tracks_played * 0.25f)));
             Debug.Log(GlobalVariables.localsave.tracks_played +" tracks played");
         }
         Debug.Log("Player has "+num_s+" S's");

@@ -41,7 +41,7 @@ public class LatencyController : MonoBehaviour
                 playSfx(1);
             }
 
-            if (beat_timer >= 0.5f + (float)(avg_latency)*0.001f && readyforvisualbeat) {
+            if (beat_timer >= 0.5f + avg_latency*0.001f && readyforvisualbeat) {
                 readyforvisualbeat = false;
                 doBeat(0);
             }
@@ -146,7 +146,7 @@ public class LatencyController : MonoBehaviour
         if (beatnum == 1) {
             float timediff = beat_timer-0.5f;
             
-            float newlatency = ( ((float)(avg_latency)) + (timediff*1000f) ) * 0.5f;
+            float newlatency = ( avg_latency + (timediff*1000f) ) * 0.5f;
             
             avg_latency = (int)(Mathf.Floor(newlatency));
             

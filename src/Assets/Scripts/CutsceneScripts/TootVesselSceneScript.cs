@@ -1337,7 +1337,7 @@ public class TootVesselSceneScript : MonoBehaviour
 
     void setBarPos()
     {
-        float percent = (float)tootsdonated / (float)maxtoots;
+        float percent = (float)tootsdonated / maxtoots;
         barfillrect.anchoredPosition3D = new Vector3(-345f + (345f*percent), 0, 0);
     }
     public void doneWithChestScene()
